@@ -1,0 +1,12 @@
+namespace Lanlavik.Revit.LannoVik.Services.Requests;
+
+public class CreateMappingRequest
+{
+    public string Revision { get; set; }
+    public string TypeName { get; set; }
+    public int RevitCategoryID { get; set; }
+    public string EbkpCode { get; set; }
+    public string Language { get; set; }
+    public bool IsGlobalMapping { get; set; }
+    public bool IsCustomPosition { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Lanlavik.Revit.LannoVik.Services.Responses
+{
+  public class UpdateCustomerDataResponse : BaseResponse
+  {
+
+  }
+}
