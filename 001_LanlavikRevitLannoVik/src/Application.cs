@@ -33,6 +33,9 @@ using Xbim.IO.Esent;
 
 namespace Lanlavik.Revit.LannoVik
 {
+    // Properties.Resources, not the top-level namespace Resources (Resources.Strings) that would hide it.
+    using Resources = Lanlavik.Revit.LannoVik.Properties.Resources;
+
     [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
     [Autodesk.Revit.Attributes.Regeneration(RegenerationOption.Manual)]
 
@@ -209,7 +212,7 @@ namespace Lanlavik.Revit.LannoVik
             if (IsAuthenticated)
             {
                 ReleaseCustomerLicenseResponse response = LanlavikService.ReleaseCustomerLicense(true);
-                if (response.Success == false)
+                if (response?.Success == false)
                 {
                     response.ShowError(true);
                 }
@@ -457,53 +460,53 @@ namespace Lanlavik.Revit.LannoVik
             RibbonPanel panel = application.CreateRibbonPanel(tabName, TranslationManager.RibbonPanelTitle);
 
             #region RIBBON PUSH BUTTONS
-            LoginButton = panel.AddItem(new PushButtonData(Resources.ButtonLogin, TranslationManager.ButtonLoginTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.LoginRevitCommand")) as PushButton;
+            LoginButton = panel.AddItem(new PushButtonData(Resources.ButtonLogin, TranslationManager.ButtonLoginTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.LoginCommand")) as PushButton;
             LoginButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonLoginIcon32));
             LoginButton.ToolTip = TranslationManager.ButtonLoginToolTip;
             LoginButton.Enabled = TranslationsLoaded;
 
-            LogoutButton = panel.AddItem(new PushButtonData(Resources.ButtonLogout, TranslationManager.ButtonLogoutTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.LogoutRevitCommand")) as PushButton;
+            LogoutButton = panel.AddItem(new PushButtonData(Resources.ButtonLogout, TranslationManager.ButtonLogoutTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.LogoutCommand")) as PushButton;
             LogoutButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonLogoutIcon32));
             LogoutButton.ToolTip = TranslationManager.ButtonLogoutToolTip;
             LogoutButton.Visible = false;
 
-            AnnotatorButton = panel.AddItem(new PushButtonData(Resources.ButtonAnnotator, TranslationManager.ButtonEbkpAnnotatorTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.AnnotateRevitCommand")) as PushButton;
+            AnnotatorButton = panel.AddItem(new PushButtonData(Resources.ButtonAnnotator, TranslationManager.ButtonEbkpAnnotatorTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.AnnotateCommand")) as PushButton;
             AnnotatorButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonEbkpIcon32));
             AnnotatorButton.ToolTip = TranslationManager.ButtonEbkpAnnotatorToolTip;
             AnnotatorButton.Enabled = IsAuthenticated;
 
-            ExportButton = panel.AddItem(new PushButtonData(Resources.ButtonExport, TranslationManager.ButtonIfcExportTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.IfcExportRevitCommand")) as PushButton;
+            ExportButton = panel.AddItem(new PushButtonData(Resources.ButtonExport, TranslationManager.ButtonIfcExportTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.ExportCommand")) as PushButton;
             ExportButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonExportIcon32));
             ExportButton.ToolTip = TranslationManager.ButtonIfcExportToolTip;
             ExportButton.Enabled = IsAuthenticated;
 
-            VisualizeButton = panel.AddItem(new PushButtonData(Resources.ButtonVisualize, TranslationManager.ButtonVisualizeTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.VisualizeRevitCommand")) as PushButton;
+            VisualizeButton = panel.AddItem(new PushButtonData(Resources.ButtonVisualize, TranslationManager.ButtonVisualizeTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.VisualizeCommand")) as PushButton;
             VisualizeButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonVisualizeIcon32));
             VisualizeButton.ToolTip = TranslationManager.ButtonVisualizeToolTip;
             VisualizeButton.Enabled = IsAuthenticated;
 
-            LicenseButton = panel.AddItem(new PushButtonData(Resources.ButtonLicense, TranslationManager.ButtonLicenseTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.LicenseRevitCommand")) as PushButton;
+            LicenseButton = panel.AddItem(new PushButtonData(Resources.ButtonLicense, TranslationManager.ButtonLicenseTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.LicenseCommand")) as PushButton;
             LicenseButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonLicenseIcon32));
             LicenseButton.ToolTip = TranslationManager.ButtonLicenseToolTip;
             LicenseButton.Enabled = IsAuthenticated;
 
-            InfoButton = panel.AddItem(new PushButtonData(Resources.ButtonInfo, TranslationManager.ButtonInfoTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.ProjectInfoRevitCommand")) as PushButton;
+            InfoButton = panel.AddItem(new PushButtonData(Resources.ButtonInfo, TranslationManager.ButtonInfoTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.ProjectInfoCommand")) as PushButton;
             InfoButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonInfoIcon32));
             InfoButton.ToolTip = TranslationManager.ButtonInfoToolTip;
             InfoButton.Enabled = IsAuthenticated;
 
-            GuideButton = panel.AddItem(new PushButtonData(Resources.ButtonGuide, TranslationManager.ButtonEbkpGuideTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.EbkpGuideRevitCommand")) as PushButton;
+            GuideButton = panel.AddItem(new PushButtonData(Resources.ButtonGuide, TranslationManager.ButtonEbkpGuideTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.EbkpGuideCommand")) as PushButton;
             GuideButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonGuideIcon32));
             GuideButton.ToolTip = TranslationManager.ButtonEbkpGuideToolTip;
             GuideButton.Enabled = IsAuthenticated;
             GuideButton.Visible = false;
 
-            HelpButton = panel.AddItem(new PushButtonData(Resources.ButtonHelp, TranslationManager.ButtonHelpTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.HelpRevitCommand")) as PushButton;
+            HelpButton = panel.AddItem(new PushButtonData(Resources.ButtonHelp, TranslationManager.ButtonHelpTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.HelpCommand")) as PushButton;
             HelpButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonHelpIcon32));
             HelpButton.ToolTip = TranslationManager.ButtonHelpToolTip;
             HelpButton.Enabled = IsAuthenticated;
 
-            SettingsButton = panel.AddItem(new PushButtonData(Resources.ButtonSettings, TranslationManager.ButtonSettingsTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.SettingsRevitCommand")) as PushButton;
+            SettingsButton = panel.AddItem(new PushButtonData(Resources.ButtonSettings, TranslationManager.ButtonSettingsTitle, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.SettingsCommand")) as PushButton;
             SettingsButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonSettingsIcon32));
             SettingsButton.ToolTip = TranslationManager.ButtonSettingsToolTip;
             SettingsButton.Enabled = IsAuthenticated;
@@ -511,7 +514,7 @@ namespace Lanlavik.Revit.LannoVik
             AllowTestButton = false;
             if (AllowTestButton)
             {
-                TestButton = panel.AddItem(new PushButtonData(Resources.TestButtonName, Resources.TestButtonName, AssemblyPath, "Lanlavik.Revit.LannoVik.TestRevitCommand")) as PushButton;
+                TestButton = panel.AddItem(new PushButtonData(Resources.TestButtonName, Resources.TestButtonName, AssemblyPath, "Lanlavik.Revit.LannoVik.Commands.TestCommand")) as PushButton;
                 TestButton.LargeImage = new System.Windows.Media.Imaging.BitmapImage(new Uri(Path.GetDirectoryName(AssemblyPath) + Resources.ButtonExportIcon32));
                 TestButton.ToolTip = Resources.TestButtonName;
             }
@@ -557,7 +560,7 @@ namespace Lanlavik.Revit.LannoVik
                         RevitVersionInfo currentPluginRevitVersion = new RevitVersionInfo(GetVersion());
                         if (currentPluginRevitVersion.LowerThan(availablePluginRevitVersion))
                         {
-                            ShowConfirmation(string.Format(TranslationManager.MessageNewVersionAvailable, availablePluginVersion.VersionName), MessageSender.Startup, "update_available", availablePluginVersion.DownloadPageUrl);
+                            ShowConfirmation(string.Format(TranslationManager.MessageNewVersionAvailable, availablePluginVersion.VersionName), MessageSender.Startup, "ModelDocumentation", availablePluginVersion.DownloadPageUrl);
                         }
                     }
                 }

@@ -1,7 +1,6 @@
 #nullable enable
 using System;
 using System.Collections.Generic;
-using Lanlavik.Revit.LannoVik.Helpers;
 using Lanlavik.Revit.LannoVik.Services;
 using Lanlavik.Revit.LannoVik.Services.Responses;
 
@@ -112,6 +111,11 @@ namespace Lanlavik.Revit.LannoVik
 		public static string LanguageIT { get; private set; } = Strings.Italian;
 		public static string MessageAnnotationProcessComplete { get; private set; } = Strings.MessageAnnotationProcessComplete;
 		public static string MessageAuthenticationExpired { get; private set; } = Strings.MessageAuthenticationExpired;
+		public static string MessageAutodeskAuthenticationRevoked { get; private set; } = Strings.MessageAutodeskAuthenticationRevoked;
+		public static string MessageNoListings { get; private set; } = Strings.MessageNoListings;
+		public static string MessageNoListingsTitle { get; private set; } = Strings.MessageNoListingsTitle;
+		public static string MessagePageNotAvailable { get; private set; } = Strings.MessagePageNotAvailable;
+		public static string MessagePageNotAvailableBody { get; private set; } = Strings.MessagePageNotAvailableBody;
 		public static string MessageBuildingAnnotationSchemaInProgress { get; private set; } = Strings.MessageBuildingAnnotationSchemaInProgress;
 		public static string MessageCannotDetermingEbkpRevision { get; private set; } = Strings.MessageCannotDetermingEbkpRevision;
 		public static string MessagePostExportAttributeNotValid { get; private set; } = Strings.MessagePostExportAttributeNotValid;
@@ -330,6 +334,11 @@ namespace Lanlavik.Revit.LannoVik
 			LanguageIT = GetTranslation("help.LanguageIT", LanguageIT, false)!;
 			MessageAnnotationProcessComplete = GetTranslation("annotator.messageAnnotationProcessComplete", MessageAnnotationProcessComplete)!;
 			MessageAuthenticationExpired = GetTranslation("annotator.messageAuthenticationExpired", MessageAuthenticationExpired)!;
+			MessageAutodeskAuthenticationRevoked = GetTranslation("general.messageAutodeskAuthenticationRevoked", MessageAutodeskAuthenticationRevoked)!;
+			MessageNoListings = GetTranslation("general.messageNoListings", MessageNoListings)!;
+			MessageNoListingsTitle = GetTranslation("general.messageNoListingsTitle", MessageNoListingsTitle)!;
+			MessagePageNotAvailable = GetTranslation("general.messagePageNotAvailable", MessagePageNotAvailable)!;
+			MessagePageNotAvailableBody = GetTranslation("general.messagePageNotAvailableBody", MessagePageNotAvailableBody)!;
 			MessageBuildingAnnotationSchemaInProgress = GetTranslation("annotator.statusBuildingAnnotationSchema", MessageBuildingAnnotationSchemaInProgress)!;
 			MessageCannotDetermingEbkpRevision = GetTranslation("annotator.messageCannotDetermineEbkpRevision", MessageCannotDetermingEbkpRevision)!;
 			MessageClearAnnotationsConfirmation = GetTranslation("annotator.messageClearAnnotationsConfirmation", MessageClearAnnotationsConfirmation)!;
@@ -424,7 +433,7 @@ namespace Lanlavik.Revit.LannoVik
 			RibbonPanelTitle = GetTranslation("general.ribbonPanelTitle", RibbonPanelTitle)!;
 			SettingsFormTitle = GetTranslation("general.settingsFormTitle", SettingsFormTitle)!;
 			_ = ProgrammedBy;
-			_ = GetTranslation(Constants.Version, Application.ProductVersion);
+			_ = GetTranslation(Constants.Version, Application.PluginVersion);
 			_ = GetTranslation("labels.LabelAnnotationStatus", Strings.LabelAnnotationStatus);
 			_ = GetTranslation("labels.LabelCategory", Strings.LabelCategory);
 			_ = GetTranslation("labels.LabelCodeListValidation", Strings.LabelCodeListValidation);

@@ -103,7 +103,7 @@ public class JsApiAnnotator : JsApiBase
     {
         if (!Application.AnnotationManager.CurrentInstance.IsAnnotated)
         {
-            Application.ShowConfirmation(TranslationManager.MessageCurrentInstanceNotAnnotated, MessageSender.Annotator, "AnnotateInstance");
+            Application.ShowConfirmation(TranslationManager.MessageCurrentInstanceNotAnnotated, MessageSender.Annotator, "AbortNextInstance");
             return;
         }
         Application.AnnotationManager.SelectNextInstance();
@@ -164,7 +164,7 @@ public class JsApiAnnotator : JsApiBase
     {
         if (!Application.AnnotationManager.CurrentType.IsAnnotated)
         {
-            Application.ShowConfirmation(TranslationManager.MessageCurrentTypeNotAnnotated, MessageSender.Annotator, "AnnotateType");
+            Application.ShowConfirmation(TranslationManager.MessageCurrentTypeNotAnnotated, MessageSender.Annotator, "AbortNextType");
             return;
         }
         Application.AnnotationManager.SelectNextType();

@@ -30,7 +30,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         #region Methods
 
-        public void LoadPageData(ChromiumPageTarget? target)
+        public void LoadPageData(ChromiumPageTarget? target = null)
         {
             Target = target;
 

@@ -7,11 +7,7 @@ using Lanlavik.Revit.LannoVik.Commands;
 using TortaDex.Revit.Extensions;
 using Lanlavik.Revit.LannoVik.Components;
 using Lanlavik.Revit.LannoVik.EventHandlers;
-using Lanlavik.Revit.LannoVik.Extensions;
-using Lanlavik.Revit.LannoVik.Schedules;
 using Newtonsoft.Json;
-using Schedule = Lanlavik.Revit.LannoVik.Schedules.Schedule;
-using Utilities = Lanlavik.Revit.LannoVik.Commands.Utilities;
 
 namespace Lanlavik.Revit.LannoVik.Chromium
 {

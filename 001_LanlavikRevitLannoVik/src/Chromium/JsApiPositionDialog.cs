@@ -408,7 +408,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
         {
             if (enlist)
             {
-                Window.ReturnData.Add(Strings.comboboxPositions, CurrentPosition);
+                Window.ReturnData.Add(JsonReturnDataKey.SelectedCustomPosition, CurrentPosition);
             }
 
             Window.Dispatcher.BeginInvoke(new Action(() => { Window.Close(); }));

@@ -45,7 +45,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             // update to/ translate licensed languages combobox
             foreach (var item in Application.LanlavikService.Languages)
             {
-                item.LanguageName = TranslationManager.GetTranslation(key: item.TranslationKey, fallback: item.Name);
+                item.LanguageName = TranslationManager.GetTranslation(translationKey: item.TranslationKey, fallbackText: item.Name);
             }
 
             var combobox = Application.LanlavikService.Languages
@@ -166,7 +166,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 else
                 {
                     // Step 1) get customer license
-                    var customerLicenseResponse = Application.LanlavikService.GetCustomerLicense(allowRetry: false);
+                    var customerLicenseResponse = Application.LanlavikService.GetCustomerLicense();
                     if (!customerLicenseResponse.Success)
                     {
                         customerLicenseResponse.ShowError(true);

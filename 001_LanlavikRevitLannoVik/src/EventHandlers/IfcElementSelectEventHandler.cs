@@ -48,10 +48,10 @@ public class IfcElementSelectEventHandler : IExternalEventHandler
 			var selectElementIds = new List<ElementId>();
 			switch (ItemType)
 			{
-				case nameof(PartAnalysisWindow.PartAnalysis):
+				case "PreValidation":
 					selectElementIds = GetElementIdsFromStringIds(ItemIds);
 					break;
-				case nameof(PartAnalysisWindow.IfcExportResults):
+				case "PostValidation":
 					selectElementIds = GetElementIdsFromIfcGuids(ItemIds);
 					break;
 			}

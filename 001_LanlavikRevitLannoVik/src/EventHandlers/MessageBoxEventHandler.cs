@@ -129,7 +129,7 @@ public class MessageBoxEventHandler : IExternalEventHandler
                                     Application.AnnotationManager.RemovePositionMapping(position.GetLanlavikPositionInfo());
                                     Application.AnnotationManager.UpdateAvailableAnnotationsSection();
                                     // Update segment 4 table data with available positions for segment 1-3 combination
-                                    PositionListResponse positions = Application.LanlavikService.GetPositions($"{position.Segment1}-{position.Segment2}-{position.Segment3}");
+                                    PositionListResponse positions = Application.LanlavikService.GetPositions($"{position.Segment1}.{position.Segment2}.{position.Segment3}");
                                     window.JsApiPositionDialog.SetSegment4TableData(positions.GetSegmentList(4, null));
                                     Logger.Information("Segmented position {EbkpCode} deleted from catalog.", position.EbkpCode);
                                 }
@@ -139,7 +139,7 @@ public class MessageBoxEventHandler : IExternalEventHandler
                                     
                                     if (response.StatusCode == System.Net.HttpStatusCode.Forbidden)
                                     {
-                                        window.JsApiPositionDialog.TerminateDialog(restoreRevit: false);
+                                        window.JsApiPositionDialog.TerminateDialog(enlist: false);
                                     }
                                     
                                     response.ShowError();

@@ -8,7 +8,6 @@ namespace Lanlavik.Revit.LannoVik.Filters;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
-using Constants;
 using Model;
 
 /// <summary>

@@ -13,7 +13,6 @@ using Lanlavik.Revit.LannoVik.EventHandlers;
 using Lanlavik.Revit.LannoVik.ExtensibleStorage;
 using Lanlavik.Revit.LannoVik.Filters;
 using Lanlavik.Revit.LannoVik.Model;
-using Lanlavik.Revit.LannoVik.Model.JavaScript.Responses;
 using Lanlavik.Revit.LannoVik.Model.UI;
 using Lanlavik.Revit.LannoVik.Services.Responses;
 using Newtonsoft.Json;
@@ -170,7 +169,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         {
           TemporaryIsolateElements(Document, Document.ActiveView, elementsOwned);
           Application.ShowConfirmation(string.Format(TranslationManager.MessageElementsAreOwnedConfirmation, elementsOwned.Count),
-            MessageSender.Annotator, continueAnnotator: true, elementsOwned);
+            MessageSender.Annotator, "AnnotateAll", elementsOwned);
         }
         else
         {
@@ -203,10 +202,10 @@ namespace Lanlavik.Revit.LannoVik.Managers
     {
       switch (SelectionType)
       {
-        case SelectionType.All:
+        case SelectionType.CurrentViewAll:
         case SelectionType.CurrentViewOnlyNotAnnotated:
           return GetAllElementsInView();
-        case SelectionType.UserSelectionOnly:
+        case SelectionType.UserSelection:
         case SelectionType.UserSelectionOnlyNotAnnotated:
           return PickObjects();
       }

@@ -112,7 +112,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         /// separators added so that repeated names stay distinct, and it is appended to linked IFC
         /// output names.
         /// </summary>
-        public Dictionary<ElementId, string> ExportLinksGuidCache { get; private set; }
+        public Dictionary<ElementId, string> ExportLinksGuidCache { get; private set; } = new Dictionary<ElementId, string>();
 
         public bool Multiplefiles { get; private set; }
 

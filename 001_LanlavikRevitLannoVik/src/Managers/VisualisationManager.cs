@@ -12,7 +12,6 @@ namespace Lanlavik.Revit.LannoVik.Managers;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Constants;
 using Model;
 using Model.UI;
 using Serilog;
@@ -145,7 +144,7 @@ public class VisualisationManager
             Application.LanlavikService.SelectedRevisionFormat = serviceBuilding.Format;
 
             //2 retrieve all level  positions eBKP codes
-            LanlavikApiResult apiResult = Application.LanlavikService.GetLevel4Positions();
+            var apiResult = Application.LanlavikService.GetLevel4Positions();
             // On failure the load stops with false; the position list is what supplies the group
             // descriptions further down.
             if (!apiResult.Success)
@@ -310,10 +309,9 @@ public class VisualisationManager
                         // the element in the active view.
                         this.Document.ActiveView.SetElementOverrides(element.Element.Id, element.OriginalGraphicSettings);
                         break;
-                    // Isolated and Visualisation write the same colour settings here; any other
-                    // mode value leaves the element untouched.
-                    case VisualisationMode.Isolated:
-                    case VisualisationMode.Visualisation:
+                    // Manual and SlideShow write the same colour settings here.
+                    case VisualisationMode.Manual:
+                    case VisualisationMode.SlideShow:
                         this.Document.ActiveView.SetElementOverrides(element.Element.Id, element.VisualisationGraphicSettings);
                         IsColored = true;
                         break;

@@ -13,6 +13,8 @@ namespace Lanlavik.Revit.LannoVik.Model;
 
 public class TokenInfo
 {
+    public const string DateTimeFormat = "yyyy-MM-ddTHH:mm:ss.fffffffzzz";
+
     [JsonProperty("id_token")]
     public String IdToken { get; set; }
 

@@ -30,7 +30,7 @@ namespace Lanlavik.Revit.LannoVik.Services
 
         public static ILogger Logger { get; private set; }
 
-        public IRestClient Client { get; }
+        public RestClient Client { get; }
 
         public string HardwareID { get; private set; }
 
@@ -73,7 +73,7 @@ namespace Lanlavik.Revit.LannoVik.Services
         public LanlavikService()
         {
             Logger = Logging.CreateContextLogger<LanlavikService>();
-            Client = new RestClient(Constants.LanlavikApiUrl) { Timeout = LongRequestTimeout };
+            Client = new RestClient(new RestClientOptions(Constants.LanlavikApiUrl) { MaxTimeout = LongRequestTimeout });
             SelectedLanguage = GetRuntimeLanguage();
             SelectedRevisionNumber = "1.0";
             HardwareID = GenerateHardwareID();
@@ -290,7 +290,7 @@ namespace Lanlavik.Revit.LannoVik.Services
             return language;
         }
 
-        public void RevokeAuthenticationIfUnauthorized(IRestResponse response)
+        public void RevokeAuthenticationIfUnauthorized(RestResponse response)
         {
             if (CurrentUser.NotNull() && CurrentUser.Tokens.NotNull() && response.NotNull() && response.StatusCode == HttpStatusCode.Unauthorized)
             {
@@ -889,9 +889,9 @@ namespace Lanlavik.Revit.LannoVik.Services
             return response;
         }
 
-        private T ProcessRequest<T>(IRestRequest request, string endpointName) where T : BaseResponse, new()
+        private T ProcessRequest<T>(RestRequest request, string endpointName) where T : BaseResponse, new()
         {
-            IRestResponse response = null;
+            RestResponse response = null;
             T parsedResponse = new T { StatusCode = DefaultErrorStatusCode };
             try
             {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace System
 {
@@ -17,6 +18,32 @@ namespace System
             }
 
             return newValue;
+        }
+
+        public static string AsCommaSeparatedString<T>(this IList<T> values)
+        {
+            return string.Join(", ", values);
+        }
+
+        public static bool NotNullOrEmpty(this string value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
+
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+
+        public static bool IsNullOrWhitespace(this string value)
+        {
+            return string.IsNullOrWhiteSpace(value);
+        }
+
+        // A configuration flag: "true", "yes" or "1" in any case.
+        public static bool IsTrue(this string value)
+        {
+            return value.NotNullOrEmpty() && new[] { "true", "yes", "1" }.Contains(value.Trim().ToLowerInvariant());
         }
     }
 }

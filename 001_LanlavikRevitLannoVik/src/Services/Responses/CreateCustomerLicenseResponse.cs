@@ -1,6 +1,6 @@
 using Lanlavik.Revit.LannoVik.Services.Responses;
 
-namespace Services.Responses
+namespace Lanlavik.Revit.LannoVik.Services.Responses
 {
   public class CreateCustomerLicenseResponse : BaseResponse
   {

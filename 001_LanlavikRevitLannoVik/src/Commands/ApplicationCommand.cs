@@ -1,0 +1,8 @@
+namespace Lanlavik.Revit.LannoVik.Commands
+{
+    // Response codes of confirmations, handled by MessageBoxEventHandler.
+    public static class ApplicationCommand
+    {
+        public const string ReloadManageCustomPositionsSettings = "DeletePosition";
+    }
+}

@@ -1,0 +1,6 @@
+namespace Lanlavik.Revit.LannoVik.Services.Responses
+{
+    public class CreateTranslationsResponse : BaseResponse
+    {
+    }
+}
