@@ -72,7 +72,7 @@ namespace Lanlavik.Revit.LannoVik
 		public static string LabelCustom { get; private set; } = Strings.LabelCustom;
 		public static string LabelDescription { get; private set; } = Strings.LabelDescription;
 		public static string LabelEbkpDescription { get; private set; } = Strings.LabelEbkpDescription;
-		public static string LabelEbkpDescriptionUnknown { get; private set; } = Strings.LabelEbkpDescription;
+		public static string LabelEbkpDescriptionUnknown { get; private set; } = Strings.LabelEbkpDescriptionUnknown;
 		public static string LabelEbkpNumber { get; private set; } = Strings.LabelEbkpNumber;
 		public static string LabelEdition { get; private set; } = Strings.LabelEdition;
 		public static string LabelEditionDate { get; private set; } = Strings.LabelEditionDate;
@@ -296,7 +296,7 @@ namespace Lanlavik.Revit.LannoVik
 			LabelCustom = GetTranslation("annotator.LabelCustom", LabelCustom)!;
 			LabelDescription = GetTranslation("general.LabelDescription", LabelDescription)!;
 			LabelEbkpDescription = GetTranslation("general.LabelEbkpDescription", LabelEbkpDescription)!;
-			LabelEbkpDescriptionUnknown = GetTranslation("general.lblEbkpDescriptionUnknown", LabelEbkpDescription)!;
+			LabelEbkpDescriptionUnknown = GetTranslation("general.lblEbkpDescriptionUnknown", LabelEbkpDescriptionUnknown)!;
 			LabelEbkpNumber = GetTranslation("general.LabelEbkpNumber", LabelEbkpNumber)!;
 			LabelEdition = GetTranslation("general.LabelEdition", LabelEdition)!;
 			LabelEditionDateRevision = GetTranslation("general.LabelEditionDateRevision", LabelEditionDateRevision)!;

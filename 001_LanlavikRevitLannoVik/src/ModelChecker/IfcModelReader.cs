@@ -197,7 +197,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 				baseAttr.SetAttribute("Type", ifcObject.GetType().Name.ToUpper());
 
 				IEnumerable<IIfcRelAssociates> association = ifcObject.HasAssociations
-					.Where(p => p.ExpressType.ExpressName == "IFCRELASSOCIATESCLASSIFICATION" && (p as IIfcRoot).Name.HasValue);
+					.Where(p => p.ExpressType.ExpressName.ToUpperInvariant() == "IFCRELASSOCIATESCLASSIFICATION" && (p as IIfcRoot).Name.HasValue);
 				IIfcRelAssociates classification = null;
 				bool foundElementClassification = false;
 
