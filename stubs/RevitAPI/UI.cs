@@ -78,10 +78,10 @@ public class ExternalEvent
         }
     }
 
-    // Stand-in: runs the raised handlers in order, also those raised meanwhile; returns how many ran.
-    public static int RunPending(UIApplication app)
+    // Stand-in: runs the raised handlers in order, also those raised meanwhile; returns the handlers that ran.
+    public static List<IExternalEventHandler> RunPending(UIApplication app)
     {
-        int count = 0;
+        var ran = new List<IExternalEventHandler>();
         while (true)
         {
             ExternalEvent next;
@@ -89,13 +89,13 @@ public class ExternalEvent
             {
                 if (pending.Count == 0)
                 {
-                    return count;
+                    return ran;
                 }
                 next = pending[0];
                 pending.RemoveAt(0);
             }
+            ran.Add(next.handler);
             next.handler.Execute(app);
-            count++;
         }
     }
 }
@@ -195,6 +195,9 @@ public class UIControlledApplication
         provider.SetupDockablePane(data);
         panes.Add(id, new DockablePane(this, id, data));
     }
+
+    // Stand-in: the registered panes.
+    public IEnumerable<DockablePane> DockablePanes => panes.Values;
 
     public DockablePane GetDockablePane(DockablePaneId id) =>
         panes.TryGetValue(id, out DockablePane pane) ? pane : throw new InvalidOperationException("The dockable pane is not registered.");

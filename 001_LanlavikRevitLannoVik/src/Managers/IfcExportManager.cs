@@ -610,11 +610,11 @@ namespace Lanlavik.Revit.LannoVik.Managers
                     AddExpandedElementIdContent(ref messageString,
                         "Missing document for the following linked instances: {0}", noDocumentLinks);
                     AddExpandedElementIdContent(ref messageString,
-                        "Not uniformly scaled linked instances: {0}", nonConformalLinks);
+                        "Not uniformly scaled linked instances: {0}", unevenScaleLinks);
                     AddExpandedElementIdContent(ref messageString,
-                        "Mirrored linked instances: {0}", unevenScaleLinks);
+                        "Mirrored linked instances: {0}", mirroredLinks);
                     AddExpandedElementIdContent(ref messageString,
-                        "Not conformally placed linked instances: {0}", mirroredLinks);
+                        "Not conformally placed linked instances: {0}", nonConformalLinks);
                     dialog.ExpandedContent = messageString;
                     dialog.Show();
                 }
