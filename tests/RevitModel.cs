@@ -13,6 +13,7 @@ namespace Lanlavik.Revit.LannoVik.Tests;
 public class RevitModel
 {
     public Document Document { get; }
+    public UIApplication UIApplication { get; }
     public UIDocument UIDocument { get; }
     public Category Walls { get; }
     public WallType WallType { get; }
@@ -35,7 +36,8 @@ public class RevitModel
         Level = Document.AddElement(new Level { Name = "Level 1" }, levels);
         var viewType = Document.AddElement(new ViewFamilyType { ViewFamily = ViewFamily.ThreeDimensional });
         View3D view = View3D.CreateIsometric(Document, viewType.Id);
-        UIDocument = new UIApplication(Document).ActiveUIDocument;
+        UIApplication = new UIApplication(Document);
+        UIDocument = UIApplication.ActiveUIDocument;
         UIDocument.ActiveView = view;
     }
 }
