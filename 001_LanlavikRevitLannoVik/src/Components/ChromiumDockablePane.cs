@@ -30,22 +30,16 @@ namespace Lanlavik.Revit.LannoVik.Components
         {
             Browser = new ChromiumWebBrowser();
             Content = Browser;
-            JsApiCommon = Bind(new JsApiCommon(this, "jsApiCommon"));
-            JsApiAnnotationSettings = Bind(new JsApiAnnotationSettings(this, "jsApiAnnotationSettings"));
-            JsApiAnnotator = Bind(new JsApiAnnotator(this, "jsApiAnnotator"));
-            JsApiVisualizer = Bind(new JsApiVisualizer(this, "jsApiVisualizer"));
-            JsApiSettings = Bind(new JsApiSettings(this, "jsApiSettings"));
-            JsApiExporter = Bind(new JsApiExporter(this, "jsApiExporter"));
-            JsApiExportIssuesResolver = Bind(new JsApiExportIssuesResolver(this, "jsApiExportIssuesResolver"));
-            JsApiLicenseInfo = Bind(new JsApiLicenseInfo(this, "jsApiLicenseInfo"));
-            JsApiAboutApplication = Bind(new JsApiAboutApplication(this, "jsApiAboutApplication"));
-            JsApiHelpViewer = Bind(new JsApiHelpViewer(this, "jsApiHelpViewer"));
-        }
-
-        private T Bind<T>(T jsApi) where T : JsApiBase
-        {
-            Browser.JavascriptObjectRepository.Register(jsApi.NamespaceName, jsApi, true, jsApi.BindingOptions);
-            return jsApi;
+            JsApiCommon = Browser.Bind(new JsApiCommon(this, "jsApiCommon"));
+            JsApiAnnotationSettings = Browser.Bind(new JsApiAnnotationSettings(this, "jsApiAnnotationSettings"));
+            JsApiAnnotator = Browser.Bind(new JsApiAnnotator(this, "jsApiAnnotator"));
+            JsApiVisualizer = Browser.Bind(new JsApiVisualizer(this, "jsApiVisualizer"));
+            JsApiSettings = Browser.Bind(new JsApiSettings(this, "jsApiSettings"));
+            JsApiExporter = Browser.Bind(new JsApiExporter(this, "jsApiExporter"));
+            JsApiExportIssuesResolver = Browser.Bind(new JsApiExportIssuesResolver(this, "jsApiExportIssuesResolver"));
+            JsApiLicenseInfo = Browser.Bind(new JsApiLicenseInfo(this, "jsApiLicenseInfo"));
+            JsApiAboutApplication = Browser.Bind(new JsApiAboutApplication(this, "jsApiAboutApplication"));
+            JsApiHelpViewer = Browser.Bind(new JsApiHelpViewer(this, "jsApiHelpViewer"));
         }
 
         // Registers the pane with Revit under its GUID and opens its start page.

@@ -13,6 +13,13 @@ namespace Lanlavik.Revit.LannoVik.Components
             return $"{Constants.ChromiumFrontendRootUrl}/{name}{query}";
         }
 
+        // Registers a page's JavaScript API in the browser under its namespace name.
+        public static T Bind<T>(this ChromiumWebBrowser browser, T jsApi) where T : JsApiBase
+        {
+            browser.JavascriptObjectRepository.Register(jsApi.NamespaceName, jsApi, true, jsApi.BindingOptions);
+            return jsApi;
+        }
+
         public static void LoadPage(this ChromiumWebBrowser browser, ChromiumPageTarget target, string query = null)
         {
             browser.Load(GetPageUrl(target, query));

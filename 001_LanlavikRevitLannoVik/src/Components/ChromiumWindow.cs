@@ -26,17 +26,11 @@ namespace Lanlavik.Revit.LannoVik.Components
             Browser.JavascriptObjectRepository.Settings.LegacyBindingEnabled = true;
             Browser.JavascriptObjectRepository.Settings.AlwaysInterceptAsynchronously = true;
             Content = Browser;
-            JsApiCommon = Bind(new JsApiCommon(this, "jsApiCommon"));
-            JsApiPreLogin = Bind(new JsApiPreLogin(this, "jsApiPreLogin"));
-            JsApiCheckout = Bind(new JsApiCheckout(this, "jsApiCheckout"));
-            JsApiEbkpGuide = Bind(new JsApiEbkpGuide(this, "jsApiEbkpGuide"));
-            JsApiPositionDialog = Bind(new JsApiPositionDialog(this, "jsApiPositionDialog"));
-        }
-
-        private T Bind<T>(T jsApi) where T : JsApiBase
-        {
-            Browser.JavascriptObjectRepository.Register(jsApi.NamespaceName, jsApi, true, jsApi.BindingOptions);
-            return jsApi;
+            JsApiCommon = Browser.Bind(new JsApiCommon(this, "jsApiCommon"));
+            JsApiPreLogin = Browser.Bind(new JsApiPreLogin(this, "jsApiPreLogin"));
+            JsApiCheckout = Browser.Bind(new JsApiCheckout(this, "jsApiCheckout"));
+            JsApiEbkpGuide = Browser.Bind(new JsApiEbkpGuide(this, "jsApiEbkpGuide"));
+            JsApiPositionDialog = Browser.Bind(new JsApiPositionDialog(this, "jsApiPositionDialog"));
         }
 
         public void ShowAndActivate()
