@@ -18,8 +18,7 @@ public class AnnotationSelectionTests
         var model = new RevitModel();
         Application.CreateLanlavikParameters(model.Document);
         Wall annotated = model.Document.AddElement(new Wall(), model.Walls, model.WallType.Id);
-        foreach (string name in new[] { Constants.LanlavikServiceParameterName, Constants.LanlavikCategoryParameterName, Constants.LanlavikEbkpCodeParameterName,
-                     Constants.LanlavikEbkpDescriptionParameterName, Constants.LanlavikVersionYearParameterName, Constants.LanlavikRevisionDateParameterName })
+        foreach (string name in RevitModel.ParameterNames)
         {
             annotated.LookupParameter(name).Set("x");
         }

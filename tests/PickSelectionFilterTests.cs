@@ -25,8 +25,7 @@ public class PickSelectionFilterTests
     {
         var model = new RevitModel();
         Application.CreateLanlavikParameters(model.Document);
-        foreach (string name in new[] { Constants.LanlavikServiceParameterName, Constants.LanlavikCategoryParameterName, Constants.LanlavikEbkpCodeParameterName,
-                     Constants.LanlavikEbkpDescriptionParameterName, Constants.LanlavikVersionYearParameterName })
+        foreach (string name in RevitModel.ParameterNames.Where(p => p != Constants.LanlavikRevisionDateParameterName))
         {
             model.Wall.LookupParameter(name).Set("x");
         }

@@ -6,12 +6,6 @@ namespace Lanlavik.Revit.LannoVik.Tests;
 
 public class ProjectParameterTests
 {
-    private static readonly string[] ParameterNames =
-    {
-        Constants.LanlavikServiceParameterName, Constants.LanlavikCategoryParameterName, Constants.LanlavikEbkpCodeParameterName,
-        Constants.LanlavikEbkpDescriptionParameterName, Constants.LanlavikVersionYearParameterName, Constants.LanlavikRevisionDateParameterName
-    };
-
     [Fact]
     public void CreatesTheSixClassificationParametersOnTheModelCategories()
     {
@@ -20,7 +14,7 @@ public class ProjectParameterTests
         Application.CreateLanlavikParameters(model.Document);
 
         List<ProjectParameter> parameters = model.Document.GetProjectParameters();
-        Assert.Equal(ParameterNames.OrderBy(p => p), parameters.Select(p => p.Name).OrderBy(p => p));
+        Assert.Equal(RevitModel.ParameterNames.OrderBy(p => p), parameters.Select(p => p.Name).OrderBy(p => p));
         Assert.All(parameters, p =>
         {
             Assert.True(p.IsInstanceBound);

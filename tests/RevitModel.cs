@@ -12,6 +12,12 @@ namespace Lanlavik.Revit.LannoVik.Tests;
 // A small project on the Revit stand-in: walls with a wall type, a level, and an active 3D view.
 public class RevitModel
 {
+    public static readonly string[] ParameterNames =
+    {
+        Constants.LanlavikServiceParameterName, Constants.LanlavikCategoryParameterName, Constants.LanlavikEbkpCodeParameterName,
+        Constants.LanlavikEbkpDescriptionParameterName, Constants.LanlavikVersionYearParameterName, Constants.LanlavikRevisionDateParameterName
+    };
+
     public Document Document { get; }
     public UIApplication UIApplication { get; }
     public UIDocument UIDocument { get; }

@@ -13,7 +13,6 @@ namespace Lanlavik.Revit.LannoVik.Components
         public DockablePaneId PaneId { get; private set; }
         public DockablePaneState State { get; private set; }
         public string Title { get; private set; }
-        public string StartUri { get; private set; }
 
         public JsApiCommon JsApiCommon { get; }
         public JsApiAnnotationSettings JsApiAnnotationSettings { get; }
@@ -47,7 +46,6 @@ namespace Lanlavik.Revit.LannoVik.Components
         {
             PaneId = new DockablePaneId(new Guid(guid));
             State = state;
-            StartUri = uri;
             Title = TranslationManager.ApplicationName;
             application.RegisterDockablePane(PaneId, Title, this);
             Browser.Load(uri);
