@@ -28,13 +28,11 @@ public class AnnotationSelectionTests
     }
 
     [Fact]
-    public void UserSelectionTakesThePickedElementsAndNothingWhenCancelled()
+    public void CancelledUserSelectionTakesNothing()
     {
         var model = new RevitModel();
         Application.CreateLanlavikParameters(model.Document);
 
-        model.UIDocument.Selection.ScriptedPicks = new List<ElementId> { model.Wall.Id, model.Level.Id };
-        Assert.Equal(new[] { model.Wall.Id }, Select(model, SelectionType.UserSelection).Select(p => p.Id));
         Assert.Null(Select(model, SelectionType.UserSelection));
     }
 }

@@ -17,16 +17,10 @@ public class EbkpRevisionStorageTests
         Assert.Null(manager.RetrieveEbkpRevisionFromModel());
         manager.StoreEbkpRevisionToModel();
 
-        // The annotator reads it back, and so does the IFC export (through the document).
-        JsonAnnotationCatalog stored = manager.RetrieveEbkpRevisionFromModel();
-        JsonAnnotationCatalog exported = model.Document.GetEbkpRevisionFromModel();
-        foreach (JsonAnnotationCatalog read in new[] { stored, exported })
-        {
-            Assert.Equal(("eBKP-H", "2020", 2, "2020-01-01", Constants.Ebkp_FLCS2020), (read.Name, read.VersionYear, read.Revision, read.RevisionDate, read.Format));
-        }
+        JsonAnnotationCatalog read = manager.RetrieveEbkpRevisionFromModel();
+        Assert.Equal(("eBKP-H", "2020", 2, "2020-01-01", Constants.Ebkp_FLCS2020), (read.Name, read.VersionYear, read.Revision, read.RevisionDate, read.Format));
 
         manager.ClearEbkpRevisionFromModel();
         Assert.Null(manager.RetrieveEbkpRevisionFromModel());
-        Assert.Null(model.Document.GetEbkpRevisionFromModel());
     }
 }

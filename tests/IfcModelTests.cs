@@ -1,6 +1,7 @@
 using Lanlavik.Revit.LannoVik.Managers;
 using Lanlavik.Revit.LannoVik.ModelChecker;
 using Lanlavik.Revit.LannoVik.ModelChecker.Model;
+using Lanlavik.Revit.LannoVik.ModelChecker.Rules;
 using Xunit;
 
 namespace Lanlavik.Revit.LannoVik.Tests;
@@ -59,5 +60,27 @@ public class IfcModelTests
         Assert.Equal((1, 1, 2020), ((int)kept.DayComponent, (int)kept.MonthComponent, (int)kept.YearComponent));
         Assert.Equal("Außenwände tragend", references.Single(p => p.ItemReference == "C02.01.01").Name.ToString());
         Assert.Equal("Sanitary", references.Single(p => p.ItemReference == "I01.02.01").Name.ToString());
+    }
+
+    [Fact]
+    public void EbkpRuleFailsTheObjectWhoseCodeIsNotInTheSelectedRevision()
+    {
+        SelectedCatalog.Select();
+        var validator = new IfcModelValidator(new IfcModelCheckerOptions
+        {
+            InputFile = Path.Combine(AppContext.BaseDirectory, "data", "ebkp-check.ifc"),
+            ServiceName = "eBKP-H", VersionYear = "2020", Revision = 2, RevisionDate = new DateTime(2020, 1, 1), RevisionFormat = Constants.Ebkp_FLCS2020
+        });
+        validator.LoadIfcModel();
+        validator.RegisterRule(new EbkpRule(validator));
+
+        validator.Validate();
+
+        IfcValidationResult result = validator.Results["LanlavikRulesEbkp"];
+        GenericIfcInstance unknown = Assert.Single(result.ProblematicInstances);
+        Assert.Equal("2O2Fr$t4X7Zf8NOew3FLOJ", unknown.GlobalId);
+        Assert.Equal(new[] { Constants.EbkpClassificationName }, unknown.Errors.Select(p => p.Item1));
+        Assert.Empty(validator.IfcInstances.Single(p => p.GlobalId == "2O2Fr$t4X7Zf8NOew3FLOH").Errors);
+        Assert.Equal(50, result.PercentValue);
     }
 }

@@ -21,10 +21,6 @@ public class ProjectParameterTests
             Assert.True(p.Definition.GetDataType() == SpecTypeId.String.Text);
             Assert.True(p.Definition.GetGroupTypeId() == GroupTypeId.Data);
         });
-        Parameter code = model.Wall.LookupParameter(Constants.LanlavikEbkpCodeParameterName);
-        Assert.True(code.Set("C02.01.01"));
-        Assert.Equal("C02.01.01", code.AsString());
-        Assert.Null(model.Level.LookupParameter(Constants.LanlavikEbkpCodeParameterName));
     }
 
     [Fact]

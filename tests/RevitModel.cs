@@ -36,7 +36,7 @@ public class RevitModel
     {
         Document = new Document("Model", new RevitApplication(LanguageType.German, "Autodesk Revit 2024", "24.0.4.427", "2024"));
         Walls = Document.AddCategory(BuiltInCategory.OST_Walls, "Walls");
-        Category levels = Document.AddCategory(BuiltInCategory.OST_Levels, "Levels");
+        Category levels = Document.AddCategory(BuiltInCategory.OST_Levels, "Levels", CategoryType.Annotation);
         WallType = Document.AddElement(new WallType { Name = "Exterior 300" }, Walls);
         Wall = Document.AddElement(new Wall(), Walls, WallType.Id);
         Level = Document.AddElement(new Level { Name = "Level 1" }, levels);

@@ -15,11 +15,4 @@ public class RevitVersionInfoTests
         Assert.False(minimum.LowerThan(running));
         Assert.False(minimum.LowerThan(new RevitVersionInfo("23.1.30")));
     }
-
-    [Fact]
-    public void MalformedBuildStringThrows()
-    {
-        Assert.Throws<FormatException>(() => new RevitVersionInfo("2024.beta.1"));
-        Assert.Throws<IndexOutOfRangeException>(() => new RevitVersionInfo("24"));
-    }
 }

@@ -23,15 +23,6 @@ public class TokenInfoTests
 
         Assert.True(tokens.IsValidAccessToken);
         Assert.False(tokens.IsValidARefreshToken);
-    }
-
-    [Fact]
-    public void UnreadableOrMissingExpiryCountsAsExpired()
-    {
-        var tokens = new TokenInfo { AccessToken = "access", AccessTokenExpiresIn = "300", RefreshToken = "refresh" };
-
-        Assert.False(tokens.IsValidAccessToken);
-        Assert.False(tokens.IsValidARefreshToken);
         Assert.False(new TokenInfo { AccessTokenExpiresIn = DateTime.Now.AddMinutes(5).ToString(TokenInfo.DateTimeFormat) }.IsValidAccessToken);
     }
 

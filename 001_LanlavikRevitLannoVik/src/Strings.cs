@@ -218,7 +218,6 @@ namespace Lanlavik.Revit.LannoVik
         public const string ValidatingExportedIfcFile = "Validating exported IFC file";
         public const string WorksharingNotSupported = "Worksharing not supported.";
         public const string articleNotNull = "The article list must not be null";
-        public const string comboboxPositions = "comboboxPositions";
         public const string getSelectedPositionSectionData = "window.getSelectedPositionSectionData()";
         public const string lanlavik302Code = "302";
         public const string lanlavik304Code = "304";

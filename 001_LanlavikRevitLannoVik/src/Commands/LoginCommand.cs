@@ -22,7 +22,7 @@ namespace Lanlavik.Revit.LannoVik.Commands
             Logger = Logging.CreateContextLogger<LoginCommand>();
             UIApplication = commandData.Application;
             UIDocument = UIApplication.ActiveUIDocument;
-            Document = UIApplication.ActiveUIDocument?.Document;
+            Document = UIApplication.ActiveUIDocument.Document;
 
             Logger.Information("Login command executed.");
 

@@ -21,7 +21,7 @@ namespace Lanlavik.Revit.LannoVik.Commands
             Logger = Logging.CreateContextLogger<LogoutCommand>();
             UIApplication = commandData.Application;
             UIDocument = UIApplication.ActiveUIDocument;
-            Document = UIApplication.ActiveUIDocument?.Document;
+            Document = UIApplication.ActiveUIDocument.Document;
 
             if (IsAuthenticated)
             {

@@ -18,7 +18,7 @@ namespace Lanlavik.Revit.LannoVik.Commands
         {
             UIApplication = commandData.Application;
             UIDocument = UIApplication.ActiveUIDocument;
-            Document = UIApplication.ActiveUIDocument?.Document;
+            Document = UIApplication.ActiveUIDocument.Document;
 
             var response = LanlavikService.GetLanguages();
 

@@ -22,7 +22,7 @@ namespace Lanlavik.Revit.LannoVik.Db
             CategorySet categories = document.Application.Create.NewCategorySet();
             foreach (Category category in document.Settings.Categories)
             {
-                if (category.CategoryType == CategoryType.Model && category.AllowsBoundParameters && category.Id.IntegerValue != (int)BuiltInCategory.OST_Levels)
+                if (category.CategoryType == CategoryType.Model && category.AllowsBoundParameters)
                 {
                     categories.Insert(category);
                 }

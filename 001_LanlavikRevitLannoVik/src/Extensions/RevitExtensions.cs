@@ -121,38 +121,30 @@ namespace Lanlavik.Revit.LannoVik
         public static View3D CreateAndActivateAnnotation3DView(this UIDocument uiDocument)
         {
             Document document = uiDocument.Document;
-            try
+            View3D view = new FilteredElementCollector(document).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(p => p.Name == Annotation3DViewName);
+            if (view.IsNull())
             {
-                View3D view = new FilteredElementCollector(document).OfClass(typeof(View3D)).Cast<View3D>().FirstOrDefault(p => p.Name == Annotation3DViewName);
-                if (view.IsNull())
+                ViewFamilyType viewType = new FilteredElementCollector(document).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>()
+                    .FirstOrDefault(p => p.ViewFamily == ViewFamily.ThreeDimensional);
+                if (viewType.IsNull())
                 {
-                    ViewFamilyType viewType = new FilteredElementCollector(document).OfClass(typeof(ViewFamilyType)).Cast<ViewFamilyType>()
-                        .FirstOrDefault(p => p.ViewFamily == ViewFamily.ThreeDimensional);
-                    if (viewType.IsNull())
-                    {
-                        return null;
-                    }
-
-                    using var transaction = new Transaction(document, Annotation3DViewName);
-                    transaction.Start();
-                    view = View3D.CreateIsometric(document, viewType.Id);
-                    view.Name = Annotation3DViewName;
-                    transaction.Commit();
+                    return null;
                 }
 
-                if (uiDocument.ActiveView.Id != view.Id)
-                {
-                    Application.LastActiveViewID = uiDocument.ActiveView.Id;
-                    uiDocument.ActiveView = view;
-                }
+                using var transaction = new Transaction(document, Annotation3DViewName);
+                transaction.Start();
+                view = View3D.CreateIsometric(document, viewType.Id);
+                view.Name = Annotation3DViewName;
+                transaction.Commit();
+            }
 
-                return view;
-            }
-            catch (Exception ex)
+            if (uiDocument.ActiveView.Id != view.Id)
             {
-                Application.Logger.Error(ex, "Unable to create or activate the annotation 3D view");
-                return null;
+                Application.LastActiveViewID = uiDocument.ActiveView.Id;
+                uiDocument.ActiveView = view;
             }
+
+            return view;
         }
 
         public static void RestoreOriginal3DView(this UIDocument uiDocument)

@@ -40,10 +40,10 @@ namespace System
             return string.IsNullOrWhiteSpace(value);
         }
 
-        // A configuration flag: "true", "yes" or "1" in any case.
+        // A configuration flag as App.config writes it: "true" in any case.
         public static bool IsTrue(this string value)
         {
-            return value.NotNullOrEmpty() && new[] { "true", "yes", "1" }.Contains(value.Trim().ToLowerInvariant());
+            return string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
         }
     }
 }
