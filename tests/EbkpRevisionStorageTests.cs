@@ -11,8 +11,7 @@ public class EbkpRevisionStorageTests
     public void StoresReadsAndClearsTheRevisionOnTheProjectInformation()
     {
         var model = new RevitModel();
-        var catalog = new JsonAnnotationCatalog { Name = "eBKP-H", VersionYear = "2020", Revision = 2, RevisionDate = "2020-01-01", Format = Constants.Ebkp_FLCS2020 };
-        var manager = new AnnotationManager(model.Document, model.UIDocument, catalog, SelectionType.CurrentViewAll);
+        var manager = new AnnotationManager(model.Document, model.UIDocument, SelectedCatalog.Catalog, SelectionType.CurrentViewAll);
 
         Assert.Null(manager.RetrieveEbkpRevisionFromModel());
         manager.StoreEbkpRevisionToModel();

@@ -1,4 +1,4 @@
-// Stand-in for the Revit UI API: the selection, with scripted picks in place of the user's.
+// Stand-in for the Revit UI API: the selection; no user picks here, so picking is cancelled.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,21 +22,12 @@ public class Selection
 {
     private List<ElementId> selected = new List<ElementId>();
 
-    // Stand-in: the ids the next PickObjects "picks"; null means the user cancels.
-    public IList<ElementId> ScriptedPicks { get; set; }
-
     public ICollection<ElementId> GetElementIds() => selected.ToList();
 
     public void SetElementIds(ICollection<ElementId> elementIds) =>
         selected = elementIds.Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
 
-    // Picks go through the filter; without scripted picks the user cancels (System.OperationCanceledException).
-    public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter)
-    {
-        IList<ElementId> picks = ScriptedPicks ?? throw new OperationCanceledException("The user cancelled the operation.");
-        ScriptedPicks = null;
-        return picks.Select(Document.GetElement).Where(e => e != null && selectionFilter.AllowElement(e)).Select(e => new Reference(e)).ToList();
-    }
-
-    internal Document Document { get; set; }
+    // Stand-in: no user picks here, so the pick is cancelled (System.OperationCanceledException).
+    public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) =>
+        throw new OperationCanceledException("The user cancelled the operation.");
 }

@@ -124,7 +124,7 @@ public class UIDocument
     public UIDocument(Document document)
     {
         Document = document;
-        Selection = new Autodesk.Revit.UI.Selection.Selection { Document = document };
+        Selection = new Autodesk.Revit.UI.Selection.Selection();
     }
 
     public Document Document { get; }
