@@ -7,17 +7,7 @@ namespace System
     {
         public static string AsSemicolonSeparatedString(this IList<string> values)
         {
-            string newValue = "";
-            foreach (string value in values)
-            {
-                if (newValue != "")
-                {
-                    newValue += "; ";
-                }
-                newValue += value;
-            }
-
-            return newValue;
+            return string.Join("; ", values);
         }
 
         public static string AsCommaSeparatedString<T>(this IList<T> values)

@@ -9,7 +9,10 @@ namespace System.Data
             try
             {
                 string doubleString = table.GetString(rowIndex, dataColumn);
-                double.TryParse(doubleString, out res);
+                if (!double.TryParse(doubleString, out res))
+                {
+                    res = double.NaN;
+                }
             }
             catch { }
             return res;
