@@ -82,5 +82,8 @@ public class IfcModelTests
         Assert.Equal(new[] { Constants.EbkpClassificationName }, unknown.Errors.Select(p => p.Item1));
         Assert.Empty(validator.IfcInstances.Single(p => p.GlobalId == "2O2Fr$t4X7Zf8NOew3FLOH").Errors);
         Assert.Equal(50, result.PercentValue);
+
+        validator.Validate();
+        Assert.Single(validator.Results["LanlavikRulesEbkp"].ProblematicInstances);
     }
 }

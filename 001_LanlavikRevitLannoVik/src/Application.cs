@@ -135,6 +135,8 @@ namespace Lanlavik.Revit.LannoVik
 
             SetupLogging(application.ControlledApplication.VersionName);
             SetupEnvironment();
+            // Again, now that the configuration has selected the environment
+            SetupLogging(application.ControlledApplication.VersionName);
             SetupExternalEvents();
             SetupChromiumDockablePanes(application);
 
@@ -712,7 +714,7 @@ namespace Lanlavik.Revit.LannoVik
         {
             try
             {
-                if (Loader.NotNull() && Loader.Visible)
+                if (Loader.NotNull())
                 {
                     UnblockUI();
                 }
@@ -748,6 +750,7 @@ namespace Lanlavik.Revit.LannoVik
                     else
                     {
                         Loader.Hide();
+                        Loader.Dispose();
                         Loader = null;
                     }
                 }
@@ -865,13 +868,13 @@ namespace Lanlavik.Revit.LannoVik
             bool result = false;
             string[] checkURLs = { "www.google.com", "www.service-check.example" };
 
-            Ping pingSender = new Ping();
+            using Ping pingSender = new Ping();
             int errorCounter = 0;
             for (int i = 0; i < checkURLs.Length; i++)
             {
                 try
                 {
-                    if (pingSender.Send(checkURLs[i], 10).Status != IPStatus.Success)
+                    if (pingSender.Send(checkURLs[i], 1000).Status != IPStatus.Success)
                     {
                         errorCounter++;
                     }

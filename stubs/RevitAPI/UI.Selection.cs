@@ -27,7 +27,7 @@ public class Selection
     public void SetElementIds(ICollection<ElementId> elementIds) =>
         selected = elementIds.Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
 
-    // Stand-in: no user picks here, so the pick is cancelled (System.OperationCanceledException).
+    // Stand-in: no user picks here, so the pick is cancelled as Revit cancels it on Escape.
     public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter) =>
-        throw new OperationCanceledException("The user cancelled the operation.");
+        throw new Autodesk.Revit.Exceptions.OperationCanceledException("The user cancelled the operation.");
 }

@@ -39,6 +39,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
 
             SetCatalogSelectComboboxData();
         }
@@ -129,6 +130,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
                 if (SelectedAnnotationCatalog is null)
                 {
+                    Application.UnblockUI();
                     Application.ShowWarning(TranslationManager.MessageNoServiceSelected, MessageSender.Login);
                     return;
                 }
@@ -169,6 +171,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
             catch (Exception exception)
             {
+                Application.UnblockUI();
                 Application.Logger.Error(exception, TextResources.StringTable.긭긴());
                 Application.ShowError(TranslationManager.MessageUnableToLaunchEbkpAnnotator ?? TextResources.StringTable.귲긖(), MessageSender.Annotator);
             }

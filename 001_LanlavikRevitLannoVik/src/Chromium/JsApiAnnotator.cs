@@ -49,6 +49,7 @@ public class JsApiAnnotator : JsApiBase
             return;
         
         DockablePane.Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+        Browser.LoadError -= OnBrowserLoadError;
         Application.AnnotationManager.FirstRender();
     }
 
@@ -300,6 +301,9 @@ public class JsApiAnnotator : JsApiBase
         if (PositionSelectorWindowOpen)
             return;
 
+        // Remember that we open the window, before its thread starts, so a second click opens none
+        PositionSelectorWindowOpen = true;
+
         try
         {
             // Open the positions dialog in a new window
@@ -330,11 +334,11 @@ public class JsApiAnnotator : JsApiBase
                 // Load the page data
                 positionSelectorWindow.JsApiPositionDialog.LoadPageData();
 
-                // Remember that we've opened the window
-                PositionSelectorWindowOpen = true;
                 positionSelectorWindow.Closed += (sender, e) =>
                 {
                     PositionSelectorWindowOpen = false;
+                    // End this window's message loop, and with it its thread, once the handler has run
+                    positionSelectorWindow.Dispatcher.BeginInvokeShutdown(System.Windows.Threading.DispatcherPriority.Background);
 
                     // Check if user has created and selected a custom position
                     if (!positionSelectorWindow.ReturnData.TryGetValue(JsonReturnDataKey.SelectedCustomPosition, out object value))

@@ -52,6 +52,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
             
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
             SetPdfUrl($"{Constants.LanlavikApiProductionUrl.Replace("API", "")}/docs/EBKP_Guide-5.01-DE.pdf");
             if (BookmarkName.NotNullOrEmpty())
             {

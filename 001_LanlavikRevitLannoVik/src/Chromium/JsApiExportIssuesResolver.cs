@@ -207,6 +207,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             if (e.IsLoading) return;
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
             SetRulesTableData(Rules);
         }
 

@@ -52,6 +52,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
             
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
         }
         
         private void OnBrowserLoadError(Object Sender, LoadErrorEventArgs Event)
@@ -83,7 +84,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public String GetFilePath()
         {
-            return Browser.EvaluateScriptAsync("window.getFilePath").Result.Result.ToString();
+            return Browser.EvaluateScriptAsync("window.getFilePath()").Result.Result.ToString();
         }
         
         public void ButtonBrowseClicked()

@@ -39,6 +39,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
             var response = Application.LanlavikService.GetArticleList(Strings.lanlavik302Code);
 
             var errorArticle = new JsonArticle

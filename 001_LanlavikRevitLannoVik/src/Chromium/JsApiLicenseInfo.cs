@@ -37,6 +37,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
             var response = Application.LanlavikService.GetArticleList(Strings.lanlavik304Code);
 
             if (response.Success)

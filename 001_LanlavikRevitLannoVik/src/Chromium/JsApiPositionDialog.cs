@@ -52,6 +52,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
             var list = GetLevel1Items();
             SetSegment1TableData(list);
         }
@@ -68,8 +69,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             {
                 case CefErrorCode.InternetDisconnected:
                 case CefErrorCode.NameNotResolved:
-                    // Close LoginWindow
-                    Application.LoginWindow.JsApiCheckout.CloseLoginWindow();
+                    // Close this dialog
+                    TerminateDialog();
                     Application.Logger.Information(Strings.loginWebPageError);
                     Application.ShowError(TranslationManager.MessageInternetConnectionNotAvailable,
                         MessageSender.Annotator);

@@ -41,6 +41,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
 
             // update to/ translate licensed languages combobox
             foreach (var item in Application.LanlavikService.Languages)
@@ -193,7 +194,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                                         Application.LanlavikService.CurrentUser.License = new LicenseInfo
                                         {
                                             AccessCode = useCustomerLicenseResponse.AccessCode,
-                                            Language = Application.LanlavikService.SelectedLanguage
+                                            Language = SelectedLanguage.Code
                                         };
 
                                         // Step 5) save selected language on local xprefs and xml

@@ -35,6 +35,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
 
             Browser.LoadingStateChanged -= OnBrowserLoadingStateChanged;
+            Browser.LoadError -= OnBrowserLoadError;
 
             // update visualisation groups table data
             SetColorGroupsTableData();
@@ -130,7 +131,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             // has visualization workflow initialized?
             if (Application.VisualisationManager != null)
             {
-                Browser.ExecuteScriptAsync("setControlState", state);
+                Browser.ExecuteScriptAsync("setControlState", JsonConvert.SerializeObject(state, SerializerSettings));
 
                 Application.VisualisationManager.Select = state.Select;
                 Application.VisualisationManager.Isolate = state.Isolate;

@@ -160,7 +160,10 @@ namespace Lanlavik.Revit.LannoVik.EventHandlers
                     catch (Exception exc)
                     {
                         Logger.Error(exc, StringTable.Eiy());
-                        transaction.RollBack();
+                        if (transaction.GetStatus() == TransactionStatus.Started)
+                        {
+                            transaction.RollBack();
+                        }
 
                         ShowError($"{TranslationManager.MessageUnableToAnnotateType}{StringTable.Egi()}{Type.FamilyName}{StringTable.Ehv()}{exc.Message}", MessageSender.Annotator);
                     }
@@ -220,7 +223,10 @@ namespace Lanlavik.Revit.LannoVik.EventHandlers
                     }
                     catch (Exception exc)
                     {
-                        transaction.RollBack();
+                        if (transaction.GetStatus() == TransactionStatus.Started)
+                        {
+                            transaction.RollBack();
+                        }
                         Logger.Error(exc, StringTable.Ehq());
                         ShowError($"{TranslationManager.MessageUnableToAnnotateInstance}{StringTable.Egi()}{Instance.InstanceName}{StringTable.Ehv()}{exc.Message}", MessageSender.Annotator);
                     }

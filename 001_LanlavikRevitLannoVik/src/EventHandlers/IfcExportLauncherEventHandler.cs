@@ -102,6 +102,7 @@ public class IfcExportLauncherEventHandler : IExternalEventHandler
 			Logger.Error(e, "An error occurred while setting up ifc export {Path}", Document.PathName);
 			Application.UnblockUI();
 			UIDocument.RestoreOriginal3DView();
+			Application.DetachIfcExportManager();
 			using (var taskDialog = new TaskDialog(TranslationManager.IfcExportDialogTitle))
 			{
 				taskDialog.MainInstruction = TranslationManager.MessageIfcExportFailed;

@@ -105,7 +105,7 @@ public class IsolationEventHandler : IExternalEventHandler
 			}
 			catch (Exception e)
 			{
-				Logger.Error(e, "Error setting isolation mode for instance {Instance}");
+				Logger.Error(e, "Error setting isolation mode for instance {Instance}", Instance.InstanceName);
 				Application.ShowError(TranslationManager.MessageIsolationFailed + $"\n{Instance.InstanceName}\n{e.Message}", MessageSender.Annotator);
 			}
 		}

@@ -80,7 +80,7 @@ public class MessageBoxEventHandler : IExternalEventHandler
 						MessageBoxDefaultButton.Button2,
 						MessageBoxOptions.DefaultDesktopOnly);
 
-					Logger.Information("User input on dialog {Message}: {DialogResult}", result);
+					Logger.Information("User input on dialog {Message}: {DialogResult}", Message, result);
 
 					Type = null;
 					

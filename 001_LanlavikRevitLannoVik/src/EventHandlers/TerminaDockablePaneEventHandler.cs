@@ -35,7 +35,7 @@ public class TerminaDockablePaneEventHandler : IExternalEventHandler
         Logger = Logging.CreateContextLogger<TerminaDockablePaneEventHandler>();
 
         UIDocument = app.ActiveUIDocument;
-        Document = UIDocument.Document;
+        Document = UIDocument?.Document;
         
         if (Pane.NotNull())
         {

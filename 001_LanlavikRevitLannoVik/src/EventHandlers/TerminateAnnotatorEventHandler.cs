@@ -40,6 +40,6 @@ public class TerminateAnnotatorEventHandler : IExternalEventHandler
     }
     public string GetName()
     {
-        return nameof(LaunchAnnotatorEventHandler);
+        return nameof(TerminateAnnotatorEventHandler);
     }
 }

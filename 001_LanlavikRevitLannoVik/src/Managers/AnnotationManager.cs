@@ -82,6 +82,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         {
           Application.Logger.Error(e.Message);
           transaction.RollBack();
+          throw;
         }
       }
     }
@@ -159,8 +160,14 @@ namespace Lanlavik.Revit.LannoVik.Managers
       }
 
       Application.BlockUI();
-      BuildDataModel(selection);
-      Application.UnblockUI();
+      try
+      {
+        BuildDataModel(selection);
+      }
+      finally
+      {
+        Application.UnblockUI();
+      }
 
       if (Document.IsWorkshared)
       {
@@ -552,6 +559,10 @@ namespace Lanlavik.Revit.LannoVik.Managers
             ClearEbkpRevisionFromModel();
           }
         }
+        else
+        {
+          success = false;
+        }
       }
       catch (Exception e)
       {
@@ -627,7 +638,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
           objects.Add(element);
         }
       }
-      catch (OperationCanceledException)
+      catch (Autodesk.Revit.Exceptions.OperationCanceledException)
       {
         return null;
       }

@@ -405,8 +405,12 @@ namespace Lanlavik.Revit.LannoVik.Managers
                     modelDir = modelDir.Insert(fileSpecID, Constants.IFC_EXPORT_INFIX_TEMP + (++secondIndex) + Constants.IFC_EXPORT_INFIX_SEPARATOR);
                 }
                 // Create duplicate of IFC to be loaded under temp path
-                System.IO.File.Copy(trueModelPath, modelDir);
-                // When the copy produced no file, the model is recorded as consumed and skipped.
+                try
+                {
+                    System.IO.File.Copy(trueModelPath, modelDir);
+                }
+                catch { }
+                // When the copy failed or produced no file, the model is recorded as consumed and skipped.
                 if (!System.IO.File.Exists(modelDir))
                 {
                     consumedLinkedFiles.Add(trueModelPath);
@@ -746,6 +750,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
                 {
                     Application.Logger.Error("Unable to resolve EBKP revision from IFC configuration file.");
                     Application.ShowError(TranslationManager.MessageServiceNotSpecified, MessageSender.IfcExport);
+                    Application.UnblockUI();
                     return false;
                 }
                 ServiceSpecified = true;
@@ -853,8 +858,18 @@ namespace Lanlavik.Revit.LannoVik.Managers
             IfcExportConfiguration.UpdateOptions(exportOptions, exportViewId);
             // Exports to the temporary path, split into folder and file name as the Revit call
             // expects.
-            bool success = Document.Export(System.IO.Path.GetDirectoryName(ExportTemporaryFileName),
+            bool success;
+            try
+            {
+                success = Document.Export(System.IO.Path.GetDirectoryName(ExportTemporaryFileName),
                             System.IO.Path.GetFileName(ExportTemporaryFileName), exportOptions);
+            }
+            catch
+            {
+                // The caller unblocks the UI and reports the failure.
+                transaction.RollBack();
+                throw;
+            }
             if (success)
             {
                 // The link cache is refreshed only after a successful host export with linked
@@ -997,6 +1012,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         {
             var result = true;
             IsPostValidated = false;
+            PostExportCheckPassed = false;
             Logger.Information("Post-export Check.");
             Application.BlockUI(TranslationManager.MessageValidatingExportedIfcFileInProgress);
             try

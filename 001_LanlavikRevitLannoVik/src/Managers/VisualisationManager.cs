@@ -111,8 +111,7 @@ public class VisualisationManager
         VisualisationGroups.Clear();
 
         CurrentTypeIndex = 0;
-        // The UI stays blocked for the whole load; both the success path and the exception path
-        // unblock it before leaving.
+        // The UI stays blocked for the whole load; every path unblocks it before leaving.
         Application.BlockUI();
         try
         {
@@ -133,6 +132,7 @@ public class VisualisationManager
             {
                 Application.Logger.Error(Strings.ErrorNoEbkpRevision);
                 Application.ShowError(TranslationManager.MessageCannotDetermingEbkpRevision, MessageSender.Visualizer);
+                Application.UnblockUI();
                 return false;
             }
 
@@ -150,13 +150,14 @@ public class VisualisationManager
             if (!apiResult.Success)
             {
                 Application.Logger.Error(Strings.ErrorNoLevel4Positions);
-                Application.ShowError(TranslationManager.MessageUnableToLoadLevel4Positions, MessageSender.IfcExport);
+                Application.ShowError(TranslationManager.MessageUnableToLoadLevel4Positions, MessageSender.Visualizer);
+                Application.UnblockUI();
                 return false;
             }
 
             //3 query all elements and filter by lanlavik parameters
             List<IGrouping<string, Tuple<Element, string>>> groupedElements = GetAllElementsInView()
-                .GroupBy(p => p.Item2)
+                .GroupBy(p => p.Item2 ?? string.Empty)
                 .ToList();
 
             //4 generate the colors for the visualisation groups based upon the distinct ebkp codes
@@ -167,7 +168,7 @@ public class VisualisationManager
             // Groups are walked in ascending key order, and colorIndex advances once per group, so
             // each code takes its own colour from a list sized to the group count. With four codes
             // the hues are 0, 0.25, 0.5 and 0.75, and the first code in sort order gets the red
-            // one; null and empty keys sort first.
+            // one; the empty key of unset and empty codes sorts first.
             foreach (var group in groupedElements.OrderBy(p => p.Key))
             {
                 //5.1 create or get the visualisation group

@@ -41,8 +41,8 @@ public class AnnotationCatalogInfo
 
             var versionYear = activeRelease.VersionYear;
             var revisionDate = activeRelease.ReleaseDate;
-            var revision = activeRelease.Revisions.OrderByDescending(p => p.Number).LastOrDefault()?.Number.ToString();
-            var format = activeRelease.Revisions.OrderByDescending(p => p.Number).LastOrDefault()?.Format;
+            var revision = activeRelease.Revisions.OrderByDescending(p => p.Number).FirstOrDefault()?.Number.ToString();
+            var format = activeRelease.Revisions.OrderByDescending(p => p.Number).FirstOrDefault()?.Format;
 
             return new Tuple<string, string, string, string>(versionYear, revisionDate, revision, format);
         }

@@ -32,7 +32,7 @@ public class ElementTypeInfo : IAnnotateableItem
     public String RootCategoryName { get; private set; }
     public Int32 RootCategoryID { get; private set; }
 
-    public String FamilyDisplayName => FamilyName + " - " + Category.Name + ")";
+    public String FamilyDisplayName => FamilyName + " (" + Category.Name + ")";
 
     public ElementId ElementId { get; }
     public Category Category { get; }

@@ -35,7 +35,7 @@ public class TokenInfo
     {
         get
         {
-            // An empty value or a parse failure is swallowed and yields the current UTC time.
+            // An empty value or a parse failure is swallowed and yields the current local time.
             if (!string.IsNullOrEmpty(AccessTokenExpiresIn))
                 try
                 {
@@ -47,7 +47,7 @@ public class TokenInfo
                 catch
                 {
                 }
-            return DateTime.UtcNow;
+            return DateTime.Now;
         }
     }
 
@@ -64,7 +64,7 @@ public class TokenInfo
                 catch 
                 {
                 }
-            return DateTime.UtcNow;
+            return DateTime.Now;
         }
     }
 

@@ -126,7 +126,11 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 				List<IIfcPropertySetDefinition> ifcPsetDefinitions = psetDefinitionFromObject.Value;
 				int entityLabel = psetDefinitionFromObject.Key;
 				processedObjects.Add(entityLabel);
-				IIfcObject ifcObject = (IIfcObject)Store.Instances[entityLabel];
+				// IFC4 also relates property sets to the project (a context) and to type objects, which are no objects.
+				if (Store.Instances[entityLabel] is not IIfcObject ifcObject)
+				{
+					continue;
+				}
 
 				GenericPropertySet baseAttributes = ProcessBaseAttributes(ifcObject, out string guid);
 				if (!string.IsNullOrWhiteSpace(guid))
@@ -188,7 +192,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 					tag = ifcElement.Tag.Value.Value.ToString();
 				}
 
-				baseAttr.SetAttribute("Entity Label", guid);
+				baseAttr.SetAttribute("Entity Label", ifcObject.EntityLabel.ToString());
 				baseAttr.SetAttribute("Global ID", ifcObject.GlobalId);
 				baseAttr.SetAttribute("Tag", tag);
 				baseAttr.SetAttribute("Name", ifcObject.Name.HasValue ? ifcObject.Name.Value : null);
@@ -232,14 +236,14 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 					}
 					else
 					{
-						foundElementClassification = true;
+						foundElementClassification = (classification as IfcRelAssociatesClassification)?.RelatingClassification is IfcClassificationReference;
 					}
 
 					if (foundElementClassification)
 					{
 						IfcClassificationReference classRef = (classification as IfcRelAssociatesClassification).RelatingClassification as IfcClassificationReference;
 						IfcClassification source = classRef.ReferencedSource;
-						baseAttr.SetAttribute("EBKPRef-Location", classRef.Location.Value);
+						baseAttr.SetAttribute("EBKPRef-Location", classRef.Location.ConvertToString(true));
 						baseAttr.SetAttribute("EBKPRef-RefName", classRef.Name.ConvertToString(true));
 						string ebkp_code = source.Name.ConvertToString(true).Replace("EBKP", "UTILITY").Trim();
 						baseAttr.SetAttribute("EBKP-Name", ebkp_code);
@@ -273,7 +277,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 						string composedName = "UTILITY";
 						foreach (IfcMaterialLayer layer in ((IfcMaterialLayerSetUsage)ifcObject.Material).ForLayerSet.MaterialLayers)
 						{
-							composedName += layer.Material.Name.Value.ToString() + " - ";
+							composedName += layer.Material?.Name.Value.ToString() + " - ";
 						}
 						baseAttr.SetAttribute("Material", composedName);
 					}

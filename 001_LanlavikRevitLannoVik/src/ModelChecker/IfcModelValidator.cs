@@ -163,7 +163,8 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 
                     int entityLabel = prop.Key;
                     added.Add(entityLabel);
-                    IIfcObject ifcObject = (IIfcObject)model.Instances[entityLabel];
+                    // IFC4 also relates property sets to the project (a context) and to type objects, which are no objects.
+                    if (model.Instances[entityLabel] is not IIfcObject ifcObject) { continue; }
 
                     //process basic attributes
                     GenericPropertySet baseAtts = ProcessBaseAttributes(ifcObject, out string guid);
@@ -261,7 +262,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
                         String matdelimiter = (String)" ";
                         foreach (IfcMaterialLayer layer in ((IfcMaterialLayerSetUsage)ifcObject.Material).ForLayerSet.MaterialLayers)
                         {
-                            matString += layer.Material.Name.Value.ToString() + matdelimiter;
+                            matString += layer.Material?.Name.Value.ToString() + matdelimiter;
                         }
                         gPset.SetAttribute("material:name", matString);
                     }

@@ -146,8 +146,11 @@ namespace Lanlavik.Revit.LannoVik.Services
         {
             if (!HasValidRefreshToken())
             {
-                CurrentUser.Tokens = null;
-                CurrentUser.License = null;
+                if (CurrentUser.NotNull())
+                {
+                    CurrentUser.Tokens = null;
+                    CurrentUser.License = null;
+                }
                 Application.Logger.Warning("Authentication has been revoked");
                 Application.ShowError(TranslationManager.MessageAutodeskAuthenticationRevoked, MessageSender.Login);
                 Application.UpdateToolbarButtons();
@@ -185,9 +188,9 @@ namespace Lanlavik.Revit.LannoVik.Services
         {
             try
             {
-                var key = Registry.CurrentUser.CreateSubKey(RegistryPath);
-                key.CreateSubKey("Language");
-                key.CreateSubKey("CheckForUpdates");
+                using var key = Registry.CurrentUser.CreateSubKey(RegistryPath);
+                key.CreateSubKey("Language").Dispose();
+                key.CreateSubKey("CheckForUpdates").Dispose();
                 key.SetValue("Language", code);
                 key.SetValue("CheckForUpdates", this.CheckForUpdates ? "True" : "False");
 
@@ -234,7 +237,7 @@ namespace Lanlavik.Revit.LannoVik.Services
 
         public string GetRuntimeLanguage()
         {
-            var key = Registry.CurrentUser.OpenSubKey(RegistryPath);
+            using var key = Registry.CurrentUser.OpenSubKey(RegistryPath);
             string language = string.Empty;
             bool checkForUpdates = true;
 
@@ -339,21 +342,21 @@ namespace Lanlavik.Revit.LannoVik.Services
         {
             if (code == Constants.DefaultEnglish)
             {
-                return TranslationManager.CurrentLanguage;
+                return TranslationManager.LanguageEN;
             }
             else if (code == Constants.DefaultGerman)
             {
-                return TranslationManager.CurrentLanguage;
+                return TranslationManager.LanguageDE;
             }
             else if (code == Constants.DefaultFrench)
             {
-                return TranslationManager.CurrentLanguage;
+                return TranslationManager.LanguageFR;
             }
             else if (code == Constants.DefaultItalian)
             {
-                return TranslationManager.CurrentLanguage;
+                return TranslationManager.LanguageIT;
             }
-            return Constants.DefaultEnglish;
+            return TranslationManager.LanguageEN;
         }
 
         public string GetLanguageRevisionNumber()

@@ -21,10 +21,8 @@ public class GenericIfcInstance
         foreach (var genericPropertySet in psets)
             if (genericPropertySet.Attributes.ContainsKey(parameterName))
                 return genericPropertySet.Attributes[parameterName];
-            else
-                return "ParameterNotFound";
 
-        return "Internal Error";
+        return "ParameterNotFound";
     }
 
     public bool HasPropertySet(string psetName)

@@ -29,11 +29,11 @@ public class EbkpRule : IIfcRule
     {
         Result = new IfcValidationResult(RuleName, RuleSection);
 
-        ConfigurationData.Add("ServiceName", validator.Options.ServiceName);
-        ConfigurationData.Add("VersionYear", validator.Options.VersionYear);
-        ConfigurationData.Add("Revision", validator.Options.Revision.ToString());
-        ConfigurationData.Add("RevisionDate", validator.Options.RevisionDate.ToString("yyyy-MM-dd"));
-        ConfigurationData.Add("RevisionFormat", validator.Options.RevisionFormat);
+        ConfigurationData["ServiceName"] = validator.Options.ServiceName;
+        ConfigurationData["VersionYear"] = validator.Options.VersionYear;
+        ConfigurationData["Revision"] = validator.Options.Revision.ToString();
+        ConfigurationData["RevisionDate"] = validator.Options.RevisionDate.ToString("yyyy-MM-dd");
+        ConfigurationData["RevisionFormat"] = validator.Options.RevisionFormat;
 
         var totalInstances = 0;
         foreach (var instance in validator.IfcInstances)

@@ -22,10 +22,10 @@ public class SearchPositionResponse : BaseResponse
                 EbkpCodeFormatted = p.EbkpCodeFormatted,
                 EbkpDescription = p.Description,
                 Format = Application.LanlavikService.SelectedRevisionFormat,
-                Segment1 = p.Segments.Length > 0 ? p.Segments[0] : null,
-                Segment2 = p.Segments.Length > 1 ? p.Segments[1] : null,
-                Segment3 = p.Segments.Length > 2 ? p.Segments[2] : null,
-                Segment4 = p.Segments.Length > 3 ? p.Segments[3] : null,
+                Segment1 = p.Segments?.Length > 0 ? p.Segments[0] : null,
+                Segment2 = p.Segments?.Length > 1 ? p.Segments[1] : null,
+                Segment3 = p.Segments?.Length > 2 ? p.Segments[2] : null,
+                Segment4 = p.Segments?.Length > 3 ? p.Segments[3] : null,
             }));
 
             return results;

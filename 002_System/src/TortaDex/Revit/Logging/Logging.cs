@@ -19,9 +19,10 @@ namespace TortaDex.Revit.Logging
         private static ILogger logger = Serilog.Core.Logger.None;
 
         // One rolling log file a day under %LOCALAPPDATA%\<group>\<plugin>\Logs, each line carrying the environment,
-        // the Revit version and the signed-in user.
+        // the Revit version and the signed-in user. A logger set up before is closed first, releasing its file.
         public static void InitializeLogger(EnvironmentType environment, string revitVersionName, string groupName, string pluginName)
         {
+            Log.CloseAndFlush();
             var logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), groupName, pluginName, "Logs");
             Log.Logger = logger = new LoggerConfiguration()
                 .MinimumLevel.Is(environment == EnvironmentType.Production ? LogEventLevel.Information : LogEventLevel.Debug)
