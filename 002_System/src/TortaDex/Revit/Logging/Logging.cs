@@ -22,7 +22,7 @@ namespace TortaDex.Revit.Logging
         // the Revit version and the signed-in user. A logger set up before is closed first, releasing its file.
         public static void InitializeLogger(EnvironmentType environment, string revitVersionName, string groupName, string pluginName)
         {
-            Log.CloseAndFlush();
+            CloseAndFlush();
             var logFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), groupName, pluginName, "Logs");
             Log.Logger = logger = new LoggerConfiguration()
                 .MinimumLevel.Is(environment == EnvironmentType.Production ? LogEventLevel.Information : LogEventLevel.Debug)
