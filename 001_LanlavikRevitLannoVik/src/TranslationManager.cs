@@ -299,6 +299,7 @@ namespace Lanlavik.Revit.LannoVik
 			LabelEbkpDescriptionUnknown = GetTranslation("general.lblEbkpDescriptionUnknown", LabelEbkpDescriptionUnknown)!;
 			LabelEbkpNumber = GetTranslation("general.LabelEbkpNumber", LabelEbkpNumber)!;
 			LabelEdition = GetTranslation("general.LabelEdition", LabelEdition)!;
+			LabelEditionDate = GetTranslation("general.LabelEditionDate", LabelEditionDate)!;
 			LabelEditionDateRevision = GetTranslation("general.LabelEditionDateRevision", LabelEditionDateRevision)!;
 			LabelElement = GetTranslation("unifier.lblElement", LabelElement)!;
 			LabelElementGroup = GetTranslation("unifier.LabelElementGroup", LabelElementGroup)!;
@@ -351,6 +352,7 @@ namespace Lanlavik.Revit.LannoVik
 			MessageCustomPositionDeleteFailed = GetTranslation("unifier.customPositionDeleteFailed", MessageCustomPositionDeleteFailed)!;
 			MessageCustomPositionUpdateFailed = GetTranslation("unifier.customPositionUpdateFailed", MessageCustomPositionUpdateFailed)!;
 			MessageDeleteCustomMappingFailed = GetTranslation("unifier.deleteCustomMappingFailed", MessageDeleteCustomMappingFailed)!;
+			MessageElementsAreOwnedConfirmation = GetTranslation("annotator.messageElementsAreOwnedConfirmation", MessageElementsAreOwnedConfirmation)!;
 			MessageElementsAreOwnedError = GetTranslation("annotator.messageElementsAreOwnedError", MessageElementsAreOwnedError)!;
 			MessageElementsCannotBeAnnotated = GetTranslation("annotator.messageElementsCannotBeAnnotated", MessageElementsCannotBeAnnotated)!;
 			MessageElementIsOwnedError = GetTranslation("annotator.messageElementIsOwnedError", MessageElementIsOwnedError)!;
@@ -362,6 +364,8 @@ namespace Lanlavik.Revit.LannoVik
 			MessageIfcExportInProgress = GetTranslation("ifc.messageIfcExportInProgress", MessageIfcExportInProgress)!;
 			MessageIfcExportPublishFailed = GetTranslation("ifc.messageIfcExportPublishFailed", MessageIfcExportPublishFailed)!;
 			MessageInternetConnectionNotAvailable = GetTranslation("general.messageInternetConnectionNotAvailable", MessageInternetConnectionNotAvailable)!;
+			MessageIncompleteAccount = GetTranslation("general.messageIncompleteAccount", MessageIncompleteAccount)!;
+			MessageInvalidAccount = GetTranslation("general.messageInvalidAccount", MessageInvalidAccount)!;
 			MessageIsolationFailed = GetTranslation("annotator.messageIsolationFailed", MessageIsolationFailed)!;
 			MessageIsolationModeExitFailed = GetTranslation("annotator.messageIsolationModeExitFailed", MessageIsolationModeExitFailed)!;
 			MessageIsolationNotPossible = GetTranslation("annotator.messageIsolationNotPossible", MessageIsolationNotPossible)!;
@@ -401,6 +405,7 @@ namespace Lanlavik.Revit.LannoVik
 			MessageUnableToAnnotateInstance = GetTranslation("annotator.messageUnableToAnnotateInstance", MessageUnableToAnnotateInstance)!;
 			MessageUnableToAnnotateType = GetTranslation("annotator.messageUnableToAnnotateType", MessageUnableToAnnotateType)!;
 			MessageUnableToAuthorizeRequest = GetTranslation("general.messageUnableToAuthorizeRequest", MessageUnableToAuthorizeRequest)!;
+			MessageUnableToCalculateLicense = GetTranslation("general.messageUnableToCalculateLicense", MessageUnableToCalculateLicense)!;
 			MessageUnableToConsumeLicense = GetTranslation("general.messageUnableToConsumeLicense", MessageUnableToConsumeLicense)!;
 			MessageUnableToCreateCustomMapping = GetTranslation("unifier.customMappingCreationFailed", MessageUnableToCreateCustomMapping)!;
 			MessageUnableToCreateCustomPosition = GetTranslation("unifier.customPositionCreationFailed", MessageUnableToCreateCustomPosition)!;
@@ -412,6 +417,7 @@ namespace Lanlavik.Revit.LannoVik
 			MessageUnableToLoadLevel4Positions = GetTranslation("unifier.messageUnableToLoadLevel4Positions", MessageUnableToLoadLevel4Positions)!;
 			MessageUnableToLogin = GetTranslation("general.messageUnableToLogin", MessageUnableToLogin)!;
 			MessageUnableToRegister = GetTranslation("general.messageUnableToRegister", MessageUnableToRegister)!;
+			MessageUnableToReleaseCustomerLicense = GetTranslation("general.messageUnableToReleaseCustomerLicense", MessageUnableToReleaseCustomerLicense)!;
 			MessageUnableToRetrieveArticles = GetTranslation("unifier.messageUnableToRetrieveArticles", MessageUnableToRetrieveArticles)!;
 			MessageUnableToRetrieveCatalog = GetTranslation("unifier.messageUnableToRetrieveCatalog", MessageUnableToRetrieveCatalog)!;
 			MessageUnableToRetrieveMapping = GetTranslation("unifier.messageUnableToRetrieveMapping", MessageUnableToRetrieveMapping)!;

@@ -373,7 +373,8 @@ public class JsApiAnnotator : JsApiBase
         }
         catch
         {
-            // ignored
+            // No window was opened, so the next click may open one
+            PositionSelectorWindowOpen = false;
         }
     }
 
