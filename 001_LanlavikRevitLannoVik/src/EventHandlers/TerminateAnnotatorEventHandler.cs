@@ -21,7 +21,7 @@ public class TerminateAnnotatorEventHandler : IExternalEventHandler
 
     public void Execute([NotNull] UIApplication app)
     {
-        Logger = Logging.CreateContextLogger<LaunchAnnotatorEventHandler>();
+        Logger = Logging.CreateContextLogger<TerminateAnnotatorEventHandler>();
 
         UIDocument = app.ActiveUIDocument;
 	    Document = UIDocument.Document;
