@@ -184,7 +184,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 LoggedOut();
             }
             
-            Browser.ExecuteScriptAsync("window.Logout");
+            Browser.ExecuteScriptAsync("window.Logout()");
         }
 
         public void LoggedOut()
