@@ -7,7 +7,19 @@ namespace System
     {
         public static string AsSemicolonSeparatedString(this IList<string> values)
         {
-            return string.Join("; ", values);
+            string newValue = "";
+            bool first = true;
+            foreach (string value in values)
+            {
+                if (!first)
+                {
+                    newValue += "; ";
+                }
+                first = false;
+                newValue += value;
+            }
+
+            return newValue;
         }
 
         public static string AsCommaSeparatedString<T>(this IList<T> values)
