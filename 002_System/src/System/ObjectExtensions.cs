@@ -105,9 +105,9 @@ namespace System
         public static string ReversedSha256(string rawString)
         {
             if (rawString == null) throw new ArgumentNullException("rawString");
-            char[] anchorArray = rawString.ToCharArray();
-            Array.Reverse(anchorArray);
-            rawString = new string(anchorArray);
+            char[] characters = rawString.ToCharArray();
+            Array.Reverse(characters);
+            rawString = new string(characters);
             using (SHA256 sha256 = SHA256.Create())
             {
                 byte[] bytes = sha256.ComputeHash(System.Text.Encoding.UTF8.GetBytes(rawString));
@@ -121,18 +121,18 @@ namespace System
         }
         public static string ToFileSize(this long source)
         {
-            double num = Convert.ToDouble(source);
-            if (num >= Math.Pow(1024.0, 3.0))
+            double size = Convert.ToDouble(source);
+            if (size >= Math.Pow(1024.0, 3.0))
             {
-                return Math.Round(num / Math.Pow(1024.0, 3.0), 2) + " GB";
+                return Math.Round(size / Math.Pow(1024.0, 3.0), 2) + " GB";
             }
-            else if (num >= Math.Pow(1024.0, 2.0))
+            else if (size >= Math.Pow(1024.0, 2.0))
             {
-                return Math.Round(num / Math.Pow(1024.0, 2.0), 2) + " MB";
+                return Math.Round(size / Math.Pow(1024.0, 2.0), 2) + " MB";
             }
-            else if (num >= 1024.0)
-                return Math.Round(num / 1024.0, 2) + " KB";
-            return $"{num} Bytes";
+            else if (size >= 1024.0)
+                return Math.Round(size / 1024.0, 2) + " KB";
+            return $"{size} Bytes";
         }
         #endregion
 

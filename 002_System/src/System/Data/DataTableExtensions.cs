@@ -36,8 +36,7 @@ namespace System.Data
             {
                 if (table.Rows.Count < rowIndex) { return ""; }
                 if (table.Rows[rowIndex][dataColumn] == DBNull.Value) { return ""; }
-                object result = table.Rows[rowIndex][dataColumn];
-                return result.ToString();
+                return table.Rows[rowIndex][dataColumn].ToString();
             }
             catch { return string.Empty; }
         }
