@@ -117,8 +117,8 @@ namespace Lanlavik.Revit.LannoVik
         public static Managers.VisualisationManager VisualisationManager { get; protected set; }
         public static VisualizationEventHandler VisualizationHandler { get; protected set; }
         public static ExternalEvent VisualizationEvent { get; protected set; }
-        public static TerminaDockablePaneEventHandler TerminaDockablePaneHandler { get; protected set; }
-        public static ExternalEvent TerminaDockablePaneEvent { get; protected set; }
+        public static TerminateDockablePaneEventHandler TerminateDockablePaneHandler { get; protected set; }
+        public static ExternalEvent TerminateDockablePaneEvent { get; protected set; }
         public static MessageBoxEventHandler MessageBoxHandler { get; protected set; }
         public static ExternalEvent MessageBoxEvent { get; protected set; }
         #endregion
@@ -366,8 +366,8 @@ namespace Lanlavik.Revit.LannoVik
             VisualizationHandler = new VisualizationEventHandler();
             VisualizationEvent = ExternalEvent.Create(VisualizationHandler);
 
-            TerminaDockablePaneHandler = new TerminaDockablePaneEventHandler();
-            TerminaDockablePaneEvent = ExternalEvent.Create(TerminaDockablePaneHandler);
+            TerminateDockablePaneHandler = new TerminateDockablePaneEventHandler();
+            TerminateDockablePaneEvent = ExternalEvent.Create(TerminateDockablePaneHandler);
 
             IfcExportLauncherHandler = new IfcExportLauncherEventHandler();
             IfcExportLauncherEvent = ExternalEvent.Create(IfcExportLauncherHandler);

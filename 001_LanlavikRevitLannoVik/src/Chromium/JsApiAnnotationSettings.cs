@@ -233,8 +233,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public void TerminateDockablePane()
         {
-            EventHandlers.TerminaDockablePaneEventHandler.Configure(Application.AnnotatorDockablePane);
-            Application.TerminaDockablePaneEvent.Raise();
+            EventHandlers.TerminateDockablePaneEventHandler.Configure(Application.AnnotatorDockablePane);
+            Application.TerminateDockablePaneEvent.Raise();
         }
         #endregion
     }

@@ -320,8 +320,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
         public void ButtonCancelClicked()
         {
             Application.DetachIfcExportManager();
-            TerminaDockablePaneEventHandler.Configure(Application.UtilityDockablePane);
-            Application.TerminaDockablePaneEvent.Raise();
+            TerminateDockablePaneEventHandler.Configure(Application.UtilityDockablePane);
+            Application.TerminateDockablePaneEvent.Raise();
         }
         #endregion
     }

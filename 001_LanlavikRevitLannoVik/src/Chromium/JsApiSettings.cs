@@ -148,7 +148,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 if (SelectedLanguage.Code == Application.LanlavikService.SelectedLanguage && Application.LanlavikService.CurrentUser.License.NotNull())
                 {
                     // Dispatch action
-                    TerminaDockablePaneEventHandler.Configure(Application.UtilityDockablePane);
+                    TerminateDockablePaneEventHandler.Configure(Application.UtilityDockablePane);
 
                     // Save language in local xprefs and xml
                     Application.LanlavikService.SetAndSaveLanguage(SelectedLanguage.Code);
@@ -157,7 +157,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                     DockablePane.JsApiCommon.SetTranslations();
 
                     // Raise the event to terminate the dockable pane language switcher progressbar
-                    Application.TerminaDockablePaneEvent.Raise();
+                    Application.TerminateDockablePaneEvent.Raise();
 
                     // Focus Revit (uses Win API) since toolbar window will be focused
                     Application.FocusRevit();
@@ -201,7 +201,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                                         // =======================================================
 
                                         // Dispatch action
-                                        TerminaDockablePaneEventHandler.Configure(Application.UtilityDockablePane);
+                                        TerminateDockablePaneEventHandler.Configure(Application.UtilityDockablePane);
 
                                         // Save language in local xprefs and xml
                                         Application.LanlavikService.SetAndSaveLanguage(SelectedLanguage.Code);
@@ -210,7 +210,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                                         DockablePane.JsApiCommon.SetTranslations();
 
                                         // Raise the event to terminate the dockable pane language switcher progressbar
-                                        Application.TerminaDockablePaneEvent.Raise();
+                                        Application.TerminateDockablePaneEvent.Raise();
 
                                         // Focus Revit (uses Win API) since toolbar window will be focused
                                         Application.FocusRevit();

@@ -15,7 +15,7 @@ namespace Lanlavik.Revit.LannoVik.EventHandlers;
 /// Hide the configured dockable pane
 /// </summary>
 [Transaction(TransactionMode.Manual)]
-public class TerminaDockablePaneEventHandler : IExternalEventHandler
+public class TerminateDockablePaneEventHandler : IExternalEventHandler
 {
     public UIDocument UIDocument { get; private set; }
     public Document Document { get; private set; }
@@ -32,7 +32,7 @@ public class TerminaDockablePaneEventHandler : IExternalEventHandler
 
 	public void Execute([NotNull] UIApplication app)
     {
-        Logger = Logging.CreateContextLogger<TerminaDockablePaneEventHandler>();
+        Logger = Logging.CreateContextLogger<TerminateDockablePaneEventHandler>();
 
         UIDocument = app.ActiveUIDocument;
         Document = UIDocument?.Document;
@@ -47,6 +47,6 @@ public class TerminaDockablePaneEventHandler : IExternalEventHandler
 
     public string GetName()
     {
-	    return nameof(TerminaDockablePaneEventHandler);
+	    return nameof(TerminateDockablePaneEventHandler);
     }
 }
