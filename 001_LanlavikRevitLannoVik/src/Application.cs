@@ -71,7 +71,7 @@ namespace Lanlavik.Revit.LannoVik
         public static string AssemblyPath { get { return typeof(Application).Assembly.Location; } }
         public static string PluginFolder { get { return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location); } }
         public static string PluginVersion { get { return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString(); } }
-        public static string SharedParameterFile { get { return Application.PluginFolder + Resources.SharedParameterFile1; } }
+        public static string SharedParameterFile { get { return Application.PluginFolder + Resources.SharedParameterFile; } }
         public static LanlavikService LanlavikService { get; private set; }
         public static bool AllowGlobalMapping { get; set; }
         public static bool AllowTestButton { get; set; }
@@ -234,16 +234,16 @@ namespace Lanlavik.Revit.LannoVik
         #region EVENTS EXEC
         private System.Reflection.Assembly OnCurrentDomainAssemblyResolve(Object sender, ResolveEventArgs args)
         {
-            System.Reflection.Assembly ua = null;
+            System.Reflection.Assembly assembly = null;
             if (args.Name.Contains("Extended"))
             {
-                string info = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Newtonsoft.Json.dll");
-                if (File.Exists(info))
+                string assemblyFile = Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "Newtonsoft.Json.dll");
+                if (File.Exists(assemblyFile))
                 {
-                    ua = System.Reflection.Assembly.LoadFrom(info);
+                    assembly = System.Reflection.Assembly.LoadFrom(assemblyFile);
                 }
             }
-            return ua;
+            return assembly;
         }
 
         private void OnControlledApplicationDocumentCreated(object sender, DocumentCreatedEventArgs e)
@@ -412,7 +412,7 @@ namespace Lanlavik.Revit.LannoVik
                     Constants.Environment = EnvironmentType.Local;
                 }
 
-                string usePreLoginConfig = config.GetAppSetting(Resources.SETTING_UsePreLogin);
+                string usePreLoginConfig = config.GetAppSetting(Resources.Setting_UsePreLogin);
                 if (usePreLoginConfig.NotNullOrEmpty() && usePreLoginConfig.IsTrue())
                 {
                     UsePreLogin = true;
@@ -433,9 +433,9 @@ namespace Lanlavik.Revit.LannoVik
             AnnotatorDockablePane = new ChromiumDockablePane();
             VisualizerDockablePane = new ChromiumDockablePane();
             UtilityDockablePane = new ChromiumDockablePane();
-            AnnotatorDockablePane.Configure(application, Constants.AnnotatorDockablePaneURI, Constants.ChromiumDockablePaneGUID1, new DockablePaneState() { DockPosition = DockPosition.Left, MinimumWidth = 430 });
-            VisualizerDockablePane.Configure(application, Constants.VisualizerDockablePaneURI, Constants.ChromiumDockablePaneGUID2, new DockablePaneState() { DockPosition = DockPosition.Left, MinimumWidth = 400, TabBehind = AnnotatorDockablePane.PaneId });
-            UtilityDockablePane.Configure(application, Constants.ProjectInfoDockablePaneURI, Constants.ChromiumDockablePaneGUID3, new DockablePaneState() { DockPosition = DockPosition.Floating, MinimumWidth = 400, TabBehind = AnnotatorDockablePane.PaneId });
+            AnnotatorDockablePane.Configure(application, Constants.AnnotatorDockablePaneURI, Constants.AnnotatorDockablePaneGUID, new DockablePaneState() { DockPosition = DockPosition.Left, MinimumWidth = 430 });
+            VisualizerDockablePane.Configure(application, Constants.VisualizerDockablePaneURI, Constants.VisualizerDockablePaneGUID, new DockablePaneState() { DockPosition = DockPosition.Left, MinimumWidth = 400, TabBehind = AnnotatorDockablePane.PaneId });
+            UtilityDockablePane.Configure(application, Constants.ProjectInfoDockablePaneURI, Constants.ProjectInfoDockablePaneGUID, new DockablePaneState() { DockPosition = DockPosition.Floating, MinimumWidth = 400, TabBehind = AnnotatorDockablePane.PaneId });
 
             application.ViewActivated += OnViewActivated;
             application.ViewActivating += OnViewActivating;
@@ -706,8 +706,6 @@ namespace Lanlavik.Revit.LannoVik
                     }
                 }
             }
-
-            List<ProjectParameter> projectParametersNow = document.GetProjectParameters();
         }
 
         public static void BlockUI(string message = null)

@@ -25,9 +25,9 @@ namespace Lanlavik.Revit.LannoVik
         public const string AnnotatorDockablePaneURI = ChromiumFrontendRootUrl + "/landing";
         public const string VisualizerDockablePaneURI = ChromiumFrontendRootUrl + "/landing";
         public const string ProjectInfoDockablePaneURI = ChromiumFrontendRootUrl + "/about-application";
-        public const string ChromiumDockablePaneGUID1 = "5f2c8a1e-7b3d-4e6f-9a0b-1c2d3e4f5a61";
-        public const string ChromiumDockablePaneGUID2 = "5f2c8a1e-7b3d-4e6f-9a0b-1c2d3e4f5a62";
-        public const string ChromiumDockablePaneGUID3 = "5f2c8a1e-7b3d-4e6f-9a0b-1c2d3e4f5a63";
+        public const string AnnotatorDockablePaneGUID = "5f2c8a1e-7b3d-4e6f-9a0b-1c2d3e4f5a61";
+        public const string VisualizerDockablePaneGUID = "5f2c8a1e-7b3d-4e6f-9a0b-1c2d3e4f5a62";
+        public const string ProjectInfoDockablePaneGUID = "5f2c8a1e-7b3d-4e6f-9a0b-1c2d3e4f5a63";
 
         public const string LanlavikUrl = "https://www.lannovik.example";
         public const string TortaDexUrl = "https://www.tortadex.example";
@@ -61,8 +61,8 @@ namespace Lanlavik.Revit.LannoVik
         public const string EN = "en";
 
         // The two eBKP services (AnnotationCatalogType): the keys of the category-mapped positions.
-        public const string RevitLineCategory = "eBKP-H";
-        public const string RevitWallCategory = "eBKP-T";
+        public const string EbkpHServiceName = "eBKP-H";
+        public const string EbkpTServiceName = "eBKP-T";
 
         public const string LanlavikServiceParameterName = "eBKP Service";
         public const string LanlavikCategoryParameterName = "eBKP Category";
@@ -99,7 +99,7 @@ namespace Lanlavik.Revit.LannoVik
         public const string IfcClassificationLocation = "https://www.ebkp.example/ebkp/catalogue";
         public const string IfcUserDefinedPsetJB13DataFileName = "Resources/LanlavikUserDefinedPsets.txt";
         public const string LanlavikCommonLibraryName = "Revit.IFC.Common";
-        public const string DllExtension120 = ".dll";
+        public const string DllExtension = ".dll";
         public const string FILE_SUFFIX_IFC = ".ifc";
         public const string FILE_SUFFIX_IFC_COMPRESSED = ".ifczip";
         public const string FILE_SUFFIX_IFC_COMPRESSED_GZIP = ".ifc.gz";

@@ -634,7 +634,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
             // The file name is the library name plus the extension constant, looked for next to
             // the executing assembly.
             string commonName = Constants.LanlavikCommonLibraryName;
-            string commonFileName = commonName + Constants.DllExtension120;
+            string commonFileName = commonName + Constants.DllExtension;
 
             var executingAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             if (executingAssembly == null)

@@ -5,7 +5,7 @@ namespace Lanlavik.Revit.LannoVik.Properties
     public static class Resources
     {
         public const string Setting_LanlavikServiceEnvironment = "LanlavikServiceEnvironment";
-        public const string SETTING_UsePreLogin = "UsePreLogin";
+        public const string Setting_UsePreLogin = "UsePreLogin";
         public const string Setting_BypassInternetCheck = "BypassInternetCheck";
         public const string Value_LanlavikServiceEnvironment_Production = "Production";
         public const string Value_LanlavikServiceEnvironment_Development = "Development";
@@ -36,7 +36,7 @@ namespace Lanlavik.Revit.LannoVik.Properties
         public const string ButtonHelpIcon32 = "/Resources/Icons/help32.png";
         public const string ButtonSettingsIcon32 = "/Resources/Icons/settings32.png";
 
-        public const string SharedParameterFile1 = "/Resources/LanlavikSharedParameters.txt";
+        public const string SharedParameterFile = "/Resources/LanlavikSharedParameters.txt";
 
         public const string RevitAPI = "Revit";
         public const string GroupName = "TortaDex";

@@ -79,8 +79,8 @@ namespace Lanlavik.Revit.LannoVik.Services
             HardwareID = GenerateHardwareID();
             CategoryMappedPositions = new Dictionary<string, Dictionary<int, List<LanlavikCatalogEntryInfo>>>()
             {
-                { Constants.RevitLineCategory, new() },
-                { Constants.RevitWallCategory, new() }
+                { Constants.EbkpHServiceName, new() },
+                { Constants.EbkpTServiceName, new() }
             };
         }
 
@@ -224,8 +224,8 @@ namespace Lanlavik.Revit.LannoVik.Services
                 this.TypeMapping?.Clear();
                 CategoryMappedPositions = new Dictionary<string, Dictionary<int, List<LanlavikCatalogEntryInfo>>>()
                 {
-                    { Constants.RevitLineCategory, new() },
-                    { Constants.RevitWallCategory, new() }
+                    { Constants.EbkpHServiceName, new() },
+                    { Constants.EbkpTServiceName, new() }
                 };
             }
             catch (Exception ex)
