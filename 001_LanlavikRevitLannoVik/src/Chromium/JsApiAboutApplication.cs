@@ -12,7 +12,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 {
     public class JsApiAboutApplication : JsApiBase
     {
-        public new ChromiumPageTarget Target { get; } = ChromiumPageTarget.AboutApplicationPage;
+        public ChromiumPageTarget Target { get; } = ChromiumPageTarget.AboutApplicationPage;
 
         public JsApiAboutApplication(Components.ChromiumDockablePane dockablePane, string namespaceName) 
             : base(dockablePane, namespaceName) { }
@@ -26,8 +26,6 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             Browser.LoadError += OnBrowserLoadError;
 
             LoadPage(Target);
-
-            return;
         }
 
         private void OnBrowserLoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
@@ -103,9 +101,9 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
             var container = new JsonListWrapper<List<JsonArticle>>(list);
 
-            var serializeObject = JsonConvert.SerializeObject(container, SerializerSettings);
+            var json = JsonConvert.SerializeObject(container, SerializerSettings);
 
-            Browser.ExecuteScriptAsync(TextResources.StringTable.긭김(), serializeObject);
+            Browser.ExecuteScriptAsync(TextResources.StringTable.긭김(), json);
         }
 
         public void AboutLinkClicked()

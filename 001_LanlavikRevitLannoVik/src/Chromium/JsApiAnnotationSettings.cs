@@ -17,7 +17,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
     public class JsApiAnnotationSettings : JsApiBase
     {
         #region Properties
-        public new ChromiumPageTarget Target { get; } = ChromiumPageTarget.AnnotationSettingsPage;
+        public ChromiumPageTarget Target { get; } = ChromiumPageTarget.AnnotationSettingsPage;
         public JsonAnnotationCatalog SelectedAnnotationCatalog { get; set; }
         public List<JsonAnnotationCatalog> AvailableAnnotationCatalogs { get; set; } = new List<JsonAnnotationCatalog>();
         public bool ExcludeNotAnnotated { get; set; }
@@ -95,9 +95,9 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public void SetCatalogSelectComboboxData()
         {
-            var serializeObject = JsonConvert.SerializeObject(AvailableAnnotationCatalogs, SerializerSettings);
+            var json = JsonConvert.SerializeObject(AvailableAnnotationCatalogs, SerializerSettings);
 
-            Browser.ExecuteScriptAsync(TextResources.StringTable.긭깡(), serializeObject);
+            Browser.ExecuteScriptAsync(TextResources.StringTable.긭깡(), json);
         }
 
         public void CatalogSelectComboboxSelectionChanged(string json)

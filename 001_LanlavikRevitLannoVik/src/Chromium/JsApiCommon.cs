@@ -48,7 +48,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
         }
         
-        private void OnBrowserLoadError(object Sender, LoadErrorEventArgs Event)
+        private void OnBrowserLoadError(object sender, LoadErrorEventArgs e)
         {
             Browser.LoadError -= OnBrowserLoadError;
 
@@ -57,20 +57,20 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 return;
             }
             
-            if (Event.ErrorCode == CefErrorCode.ConnectionTimedOut || Event.ErrorCode == CefErrorCode.ConnectionRefused)
+            if (e.ErrorCode == CefErrorCode.ConnectionTimedOut || e.ErrorCode == CefErrorCode.ConnectionRefused)
             {
                 switch (Target)
                 {
                     case ChromiumPageTarget.LoginPage:
                         Application.LoginWindow.JsApiCheckout.CloseLoginWindow();
-                        Application.Logger.Information("Cef browser failed to load external frontend: {Error}", Event.ErrorCode);
+                        Application.Logger.Information("Cef browser failed to load external frontend: {Error}", e.ErrorCode);
                         Application.Logger.Information("Offline mode activated.");
                         Application.ShowError(TranslationManager.MessageInternetConnectionNotAvailable, MessageSender.Login);
                         break;
                     
                     case ChromiumPageTarget.LogoutPage:
                         Application.LoginWindow.JsApiCheckout.CloseLoginWindow();
-                        Application.Logger.Information("Cef browser failed to load external frontend: {Error}", Event.ErrorCode);
+                        Application.Logger.Information("Cef browser failed to load external frontend: {Error}", e.ErrorCode);
                         Application.Logger.Information("Offline mode activated.");
                         Application.ShowError(TranslationManager.MessageInternetConnectionNotAvailable, MessageSender.Login);
                         break;
@@ -78,9 +78,9 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
         }
         
-        private void OnBrowserLoadingStateChanged(Object Sender, LoadingStateChangedEventArgs Event)
+        private void OnBrowserLoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
         {
-            if (Event.IsLoading)
+            if (e.IsLoading)
             {
                 return;
             }

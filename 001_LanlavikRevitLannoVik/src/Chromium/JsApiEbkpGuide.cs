@@ -44,9 +44,9 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             LoadPage(Target);
         } 
         
-        private void OnBrowserLoadingStateChanged(Object Sender, LoadingStateChangedEventArgs Event)
+        private void OnBrowserLoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
         {
-            if (Event.IsLoading)
+            if (e.IsLoading)
             {
                 return;
             }
@@ -60,7 +60,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             }
         }
         
-        private void OnBrowserLoadError(Object Sender, LoadErrorEventArgs Event)
+        private void OnBrowserLoadError(object sender, LoadErrorEventArgs e)
         {
             Browser.LoadError -= OnBrowserLoadError;
 
@@ -69,7 +69,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 return;
             }
             
-            if (Event.ErrorCode == CefErrorCode.ConnectionTimedOut || Event.ErrorCode == CefErrorCode.ConnectionRefused)
+            if (e.ErrorCode == CefErrorCode.ConnectionTimedOut || e.ErrorCode == CefErrorCode.ConnectionRefused)
             {
                 Application.LoginWindow.JsApiCheckout.CloseLoginWindow();
                 Application.Logger.Information("Offline mode activated.");

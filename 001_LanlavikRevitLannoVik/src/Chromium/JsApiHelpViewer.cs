@@ -103,9 +103,9 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 throw new ArgumentNullException(Strings.listNotNull);
             }
 
-            var stringList = JsonConvert.SerializeObject(list, SerializerSettings);
+            var json = JsonConvert.SerializeObject(list, SerializerSettings);
 
-            Browser.ExecuteScriptAsync(Strings.setContentHelpManual, stringList);
+            Browser.ExecuteScriptAsync(Strings.setContentHelpManual, json);
         }
 
         public void LinkClicked(string url)

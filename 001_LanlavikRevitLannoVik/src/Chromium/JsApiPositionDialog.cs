@@ -82,8 +82,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
         public JsonSegmentedPosition GetSelectedPosition()
         {
             var response = Browser.EvaluateScriptAsync(Strings.getSelectedPositionSectionData).Result.Result;
-            var position = JsonConvert.DeserializeObject<JsonSegmentedPosition>(response.ToString());
-            return position;
+            return JsonConvert.DeserializeObject<JsonSegmentedPosition>(response.ToString());
         }
 
         public void SearchTextBoxValueChanged(string searchPhrase)
@@ -124,8 +123,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 list = new List<JsonSegmentedPosition>();
             }
 
-            var stringList = JsonConvert.SerializeObject(list, SerializerSettings);
-            Browser.ExecuteScriptAsync(Strings.setSearchResultsTableData, stringList);
+            var json = JsonConvert.SerializeObject(list, SerializerSettings);
+            Browser.ExecuteScriptAsync(Strings.setSearchResultsTableData, json);
         }
 
         public void SearchResultsTableSelectionChanged(string json)
@@ -147,8 +146,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public void SetSegment1TableData(JsonEbkpSegmentList list)
         {
-            var stringList = JsonConvert.SerializeObject(list, SerializerSettings);
-            Browser.ExecuteScriptAsync(Strings.setLevel1SectionData, stringList);
+            var json = JsonConvert.SerializeObject(list, SerializerSettings);
+            Browser.ExecuteScriptAsync(Strings.setLevel1SectionData, json);
         }
 
         public void Segment1TableSelectionChanged(string json)
@@ -186,8 +185,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public void SetSegment2TableData(JsonEbkpSegmentList list)
         {
-            var stringList = JsonConvert.SerializeObject(list, SerializerSettings);
-            Browser.ExecuteScriptAsync(Strings.setLevel2SectionData, stringList);
+            var json = JsonConvert.SerializeObject(list, SerializerSettings);
+            Browser.ExecuteScriptAsync(Strings.setLevel2SectionData, json);
         }
 
         public void Segment2TableSelectionChanged(string json)
@@ -223,8 +222,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public void SetSegment3TableData(JsonEbkpSegmentList list)
         {
-            var stringList = JsonConvert.SerializeObject(list, SerializerSettings);
-            Browser.ExecuteScriptAsync(Strings.setLevel3SectionData, stringList);
+            var json = JsonConvert.SerializeObject(list, SerializerSettings);
+            Browser.ExecuteScriptAsync(Strings.setLevel3SectionData, json);
         }
 
         public void Segment3TableSelectionChanged(string json)
@@ -261,8 +260,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
 
         public void SetSegment4TableData(JsonEbkpSegmentList list)
         {
-            var stringList = JsonConvert.SerializeObject(list, SerializerSettings);
-            Browser.ExecuteScriptAsync(Strings.setLevel4SectionData, stringList);
+            var json = JsonConvert.SerializeObject(list, SerializerSettings);
+            Browser.ExecuteScriptAsync(Strings.setLevel4SectionData, json);
         }
 
         public void Segment4TableSelectionChanged(string json)
@@ -380,7 +379,7 @@ namespace Lanlavik.Revit.LannoVik.Chromium
                 Application.ShowConfirmation(
                     TranslationManager.MessagePositionDeleteConfirmation,
                     MessageSender.Annotator,
-                    ApplicationCommand.ReloadManageCustomPositionsSettings);
+                    ApplicationCommand.DeletePosition);
             }
         }
 

@@ -156,8 +156,8 @@ namespace Lanlavik.Revit.LannoVik.Chromium
             // has visualization workflow initialized?
             if (Application.VisualisationManager != null)
             {
-                var _ebkp = JsonConvert.DeserializeObject<List<ChromiumEbkpItem>>(jsonElements);
-                SelectedEbkpCodes = _ebkp.Select(p => p.EbkpCode).ToList();
+                var ebkpItems = JsonConvert.DeserializeObject<List<ChromiumEbkpItem>>(jsonElements);
+                SelectedEbkpCodes = ebkpItems.Select(p => p.EbkpCode).ToList();
                 Application.VisualisationManager.SetSelection(SelectedEbkpCodes, false);
 
                 Visualize(load: !Application.VisualisationManager.IsLoaded);
