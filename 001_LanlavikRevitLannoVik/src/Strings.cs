@@ -107,7 +107,7 @@ namespace Lanlavik.Revit.LannoVik
         public const string MessageAuthenticationExpired = "Authentication expired.";
         public const string MessageBuildingAnnotationSchemaInProgress = "Building annotation schema in progress.";
         public const string MessageCadHostVersionOutdated = "This plugin version needs {0} {1} or later. Please update Revit.";
-        public const string MessageCannotDetermingEbkpRevision = "Cannot determing eBKP revision.";
+        public const string MessageCannotDetermineEbkpRevision = "Cannot determing eBKP revision.";
         public const string MessageCannotLinkElementsToEbkpNumber = "Cannot link elements to eBKP number.";
         public const string MessageClearAnnotationsConfirmation = "Clear annotations confirmation.";
         public const string MessageClearAnnotationsSuccess = "Clear annotations success.";

@@ -117,7 +117,7 @@ namespace Lanlavik.Revit.LannoVik
 		public static string MessagePageNotAvailable { get; private set; } = Strings.MessagePageNotAvailable;
 		public static string MessagePageNotAvailableBody { get; private set; } = Strings.MessagePageNotAvailableBody;
 		public static string MessageBuildingAnnotationSchemaInProgress { get; private set; } = Strings.MessageBuildingAnnotationSchemaInProgress;
-		public static string MessageCannotDetermingEbkpRevision { get; private set; } = Strings.MessageCannotDetermingEbkpRevision;
+		public static string MessageCannotDetermineEbkpRevision { get; private set; } = Strings.MessageCannotDetermineEbkpRevision;
 		public static string MessagePostExportAttributeNotValid { get; private set; } = Strings.MessagePostExportAttributeNotValid;
 		public static string MessagePostExportEbkpDoesNotExist { get; private set; } = Strings.MessagePostExportEbkpDoesNotExist;
 		public static string MessagePostExportEbkpDescriptionDoesNotMatch { get; private set; } = Strings.MessagePostExportEbkpDescriptionDoesNotMatch;
@@ -341,7 +341,7 @@ namespace Lanlavik.Revit.LannoVik
 			MessagePageNotAvailable = GetTranslation("general.messagePageNotAvailable", MessagePageNotAvailable)!;
 			MessagePageNotAvailableBody = GetTranslation("general.messagePageNotAvailableBody", MessagePageNotAvailableBody)!;
 			MessageBuildingAnnotationSchemaInProgress = GetTranslation("annotator.statusBuildingAnnotationSchema", MessageBuildingAnnotationSchemaInProgress)!;
-			MessageCannotDetermingEbkpRevision = GetTranslation("annotator.messageCannotDetermineEbkpRevision", MessageCannotDetermingEbkpRevision)!;
+			MessageCannotDetermineEbkpRevision = GetTranslation("annotator.messageCannotDetermineEbkpRevision", MessageCannotDetermineEbkpRevision)!;
 			MessageClearAnnotationsConfirmation = GetTranslation("annotator.messageClearAnnotationsConfirmation", MessageClearAnnotationsConfirmation)!;
 			MessageClearAnnotationsSuccess = GetTranslation("annotator.messageClearAnnotationSuccess", MessageClearAnnotationsSuccess)!;
 			MessageLanlavikIntermediateApiIsDown = GetTranslation("annotator.messageLanlavikIntermediateApiIsDown", MessageLanlavikIntermediateApiIsDown)!;

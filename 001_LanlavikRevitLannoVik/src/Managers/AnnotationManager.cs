@@ -73,7 +73,6 @@ namespace Lanlavik.Revit.LannoVik.Managers
         transaction.Start(Constants.EbkpRevisionSchemaName + " delete");
         try
         {
-          var entity = new Entity(schema);
           var projectInformationEl = Document.ProjectInformation;
           projectInformationEl.DeleteEntity(schema);
           transaction.Commit();
@@ -611,11 +610,6 @@ namespace Lanlavik.Revit.LannoVik.Managers
         if (NotAnnotatedOnly)
         {
           var parameterSet = new LanlavikParameterSet(element);
-          element.GetLanlavikParameterByDefinition(Constants.LanlavikServiceParameterName);
-          element.GetLanlavikParameterByDefinition(Constants.LanlavikCategoryParameterName);
-          element.GetLanlavikParameterByDefinition(Constants.LanlavikVersionYearParameterName);
-          element.GetLanlavikParameterByDefinition(Constants.LanlavikRevisionDateParameterName);
-          element.GetLanlavikParameterByDefinition(Constants.LanlavikEbkpCodeParameterName);
 
           if (!parameterSet.HasAllParameters || parameterSet.IsFullyAnnotated) continue;
         }
@@ -725,8 +719,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         {
           if (view.IsTemporaryHideIsolateActive())
           {
-            var temporaryViewMode = TemporaryViewMode.TemporaryHideIsolate;
-            view.DisableTemporaryViewMode(temporaryViewMode);
+            view.DisableTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
           }
 
           var ids = elements.ToElementIds();
@@ -746,8 +739,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         {
           if (view.IsTemporaryHideIsolateActive())
           {
-            var temporaryViewMode = TemporaryViewMode.TemporaryHideIsolate;
-            view.DisableTemporaryViewMode(temporaryViewMode);
+            view.DisableTemporaryViewMode(TemporaryViewMode.TemporaryHideIsolate);
           }
         }
 

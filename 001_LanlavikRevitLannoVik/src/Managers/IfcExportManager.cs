@@ -114,7 +114,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         /// </summary>
         public Dictionary<ElementId, string> ExportLinksGuidCache { get; private set; } = new Dictionary<ElementId, string>();
 
-        public bool Multiplefiles { get; private set; }
+        public bool MultipleFiles { get; private set; }
 
         /// <summary>
         /// Set to false when a pre-check starts and to true once the missing list has been
@@ -971,13 +971,13 @@ namespace Lanlavik.Revit.LannoVik.Managers
                 // the current revision, or when its code does not exist in that revision.
                 MissingAnnotations = TypesToAnnotate.SelectMany(p => p.Instances).Where(p => (!p.IsAnnotated || !p.IsParameterEbkpDescriptionMatchingRevision 
                     || !p.IsParameterCategoryMatchingRevision || !p.IsParameterRevisionDateMatchingRevision || !p.IsParameterServiceNameMatchingRevision 
-                    || !p.IsParameterVersionYearMatchingRevision || !p.IsParameterEbkpCodeExistingInRevision)).Select(p => p).ToList();
+                    || !p.IsParameterVersionYearMatchingRevision || !p.IsParameterEbkpCodeExistingInRevision)).ToList();
                 PreExportCheckPassed = MissingAnnotations.Count == 0;
             }
             else
             {
                 // Without a service, every instance is listed and the check fails.
-                MissingAnnotations = TypesToAnnotate.SelectMany(p => p.Instances).Select(p => p).ToList();
+                MissingAnnotations = TypesToAnnotate.SelectMany(p => p.Instances).ToList();
                 PreExportCheckPassed = false;
             }
             Application.UnblockUI();
@@ -1148,8 +1148,7 @@ namespace Lanlavik.Revit.LannoVik.Managers
         {
             try
             {
-                var sourcePath = ExportTemporaryFileName;
-                System.IO.FileInfo fileInfo = new System.IO.FileInfo(sourcePath);
+                System.IO.FileInfo fileInfo = new System.IO.FileInfo(ExportTemporaryFileName);
                 // An existing final file is deleted first, because MoveTo fails when the target
                 // already exists.
                 if (System.IO.File.Exists(ExportFinalFileName))

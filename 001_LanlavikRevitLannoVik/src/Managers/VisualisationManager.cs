@@ -125,23 +125,23 @@ public class VisualisationManager
             }
 
             //1 retrieve the ebkp revision from the model
-            JsonAnnotationCatalog serviceBuilding = Application.AnnotationManager.RetrieveEbkpRevisionFromModel();
+            JsonAnnotationCatalog ebkpRevision = Application.AnnotationManager.RetrieveEbkpRevisionFromModel();
             // Without a stored revision no code can be resolved, so the load ends with false and
             // IsLoaded stays false.
-            if (serviceBuilding.IsNull())
+            if (ebkpRevision.IsNull())
             {
                 Application.Logger.Error(Strings.ErrorNoEbkpRevision);
-                Application.ShowError(TranslationManager.MessageCannotDetermingEbkpRevision, MessageSender.Visualizer);
+                Application.ShowError(TranslationManager.MessageCannotDetermineEbkpRevision, MessageSender.Visualizer);
                 Application.UnblockUI();
                 return false;
             }
 
             // The revision's name, year, number and format are set on the service right before the
             // level 4 positions are requested; the revision number is stored as text.
-            Application.LanlavikService.SelectedServiceName = serviceBuilding.Name;
-            Application.LanlavikService.SelectedVersionYear = serviceBuilding.VersionYear;
-            Application.LanlavikService.SelectedRevisionNumber = serviceBuilding.Revision.ToString();
-            Application.LanlavikService.SelectedRevisionFormat = serviceBuilding.Format;
+            Application.LanlavikService.SelectedServiceName = ebkpRevision.Name;
+            Application.LanlavikService.SelectedVersionYear = ebkpRevision.VersionYear;
+            Application.LanlavikService.SelectedRevisionNumber = ebkpRevision.Revision.ToString();
+            Application.LanlavikService.SelectedRevisionFormat = ebkpRevision.Format;
 
             //2 retrieve all level  positions eBKP codes
             var apiResult = Application.LanlavikService.GetLevel4Positions();

@@ -52,8 +52,7 @@ namespace Lanlavik.Revit.LannoVik.Export.Extension
 
         static Schema GetSchemaV1()
         {
-            var schema = Schema.Lookup(schemaIdV1);
-            return schema;
+            return Schema.Lookup(schemaIdV1);
         }
 
         public static void DeleteObsoleteSchemas(Document document)
