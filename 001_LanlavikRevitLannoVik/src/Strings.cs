@@ -22,7 +22,7 @@ namespace Lanlavik.Revit.LannoVik
         public const string ButtonFinishAnnotating = "Finish annotating";
         public const string ButtonFinishExport = "Finish export";
         public const string ButtonHelp = "Help";
-        public const string ButtonHelpToolip = "Open the help";
+        public const string ButtonHelpToolTip = "Open the help";
         public const string ButtonIfcExport = "IFC export";
         public const string ButtonIfcExportToolTip = "IFC export";
         public const string ButtonInfo = "Info";
@@ -148,7 +148,7 @@ namespace Lanlavik.Revit.LannoVik
         public const string MessageLoginSuccessful = "Login successful.";
         public const string MessageLogoutSuccessful = "Logout successful.";
         public const string MessageModelNotAnnotated = "Model not annotated.";
-        public const string MessageNewVersionAvailable_f = "Version {0} of the plugin is available. Do you want to download it?";
+        public const string MessageNewVersionAvailable = "Version {0} of the plugin is available. Do you want to download it?";
         public const string MessageNoActiveView = "No active view.";
         public const string MessageNoElementsSelected = "No elements selected.";
         public const string MessageNoMappingFound = "No mapping found.";

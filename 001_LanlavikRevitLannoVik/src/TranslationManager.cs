@@ -34,7 +34,7 @@ namespace Lanlavik.Revit.LannoVik
 		public static string ButtonFinishAnnotationTitle { get; private set; } = Strings.ButtonFinishAnnotating;
 		public static string ButtonFinishExportTitle { get; private set; } = Strings.ButtonFinishExport;
 		public static string ButtonHelpTitle { get; private set; } = Strings.ButtonHelp;
-		public static string ButtonHelpToolTip { get; private set; } = Strings.ButtonHelpToolip;
+		public static string ButtonHelpToolTip { get; private set; } = Strings.ButtonHelpToolTip;
 		public static string ButtonCheckEbkpInModel { get; private set; } = Strings.ButtonCheckEbkpInModel;
 		public static string ButtonIfcExportTitle { get; private set; } = Strings.ButtonIfcExport;
 		public static string ButtonIfcExportToolTip { get; private set; } = Strings.ButtonIfcExportToolTip;
@@ -157,7 +157,7 @@ namespace Lanlavik.Revit.LannoVik
 		public static string MessageLicenseRevoked { get; private set; } = Strings.MessageLicenseRevoked;
 		public static string MessageLicenseValidationFailed { get; private set; } = Strings.MessageLicenseValidationFailed;
 		public static string MessageModelNotAnnotated { get; private set; } = Strings.MessageModelNotAnnotated;
-		public static string MessageNewVersionAvailable { get; private set; } = Strings.MessageNewVersionAvailable_f;
+		public static string MessageNewVersionAvailable { get; private set; } = Strings.MessageNewVersionAvailable;
 		public static string MessageNoActiveView { get; private set; } = Strings.MessageNoActiveView;
 		public static string MessageNoElementsSelected { get; private set; } = Strings.MessageNoElementsSelected;
 		public static string MessageNoServiceSelected { get; private set; } = Strings.MessageNoServiceSelected;

@@ -34,7 +34,7 @@ public static class EbkpRevisionSchema
             return schema;
         }
         var schemaBuilder = new SchemaBuilder(schemaGuid);
-        schemaBuilder.SetSchemaName("EbkpModelRevision");
+        schemaBuilder.SetSchemaName(Constants.EbkpRevisionSchemaName);
         schemaBuilder.AddSimpleField(FieldName, typeof(string));
         return schemaBuilder.Finish();
     }

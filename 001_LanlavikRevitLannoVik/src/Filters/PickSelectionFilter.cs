@@ -59,7 +59,7 @@ public class PickSelectionFilter(Document document, bool notAnnotatedOnly) : ISe
     /// <returns>True if the element has valid LANLAVIK parameters; otherwise, false.</returns>
     private bool HasLanlavikParameters(Element element)
     {
-        bool isDefaultDocument = element.IsCategoryOf(BuiltInCategory.OST_Cutting);
+        bool isCutting = element.IsCategoryOf(BuiltInCategory.OST_Cutting);
         bool isLevel = element.IsCategoryOf(BuiltInCategory.OST_Levels);
         // The checks short-circuit in order, so Category is read only for a valid element. Only
         // model categories that allow bound parameters are accepted.
@@ -68,7 +68,7 @@ public class PickSelectionFilter(Document document, bool notAnnotatedOnly) : ISe
             && element.Category.NotNull()
             && element.Category.AllowsBoundParameters
             && element.Category.CategoryType == CategoryType.Model
-            && !isDefaultDocument
+            && !isCutting
             && !isLevel)
         {
             LanlavikParameterSet elementParameterSet = new(element);

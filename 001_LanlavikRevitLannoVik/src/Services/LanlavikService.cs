@@ -327,15 +327,13 @@ namespace Lanlavik.Revit.LannoVik.Services
 
         public string GetLanlavikCategoryParameterValue(string ebkpCode)
         {
-            string filterValue = string.Empty;
-
             var foundPosition = Application.LanlavikService.Level1Positions.FirstOrDefault(p => p.EbkpCode == ebkpCode[0].ToString());
             if (foundPosition.NotNull())
             {
                 return foundPosition.FullName;
             }
 
-            return filterValue;
+            return string.Empty;
         }
 
         public string GetLanguageName(string code)
