@@ -23,25 +23,25 @@ namespace Lanlavik.Revit.LannoVik.Model
         {
             // The pattern is looked up by its localized name; German and Dutch share the German
             // name, and any other language uses the English one.
-            var patternType = "Diagonal cross-hatch";
+            var patternName = "Diagonal cross-hatch";
 
             switch (Application.LanguageType)
             {
                 case LanguageType.German:
                 case LanguageType.Dutch:
-                    patternType = "Diagonale Schraffur";
+                    patternName = "Diagonale Schraffur";
                     break;
                 case LanguageType.Italian:
-                    patternType = "Tratteggio diagonale";
+                    patternName = "Tratteggio diagonale";
                     break;
                 case LanguageType.French:
-                    patternType = "Hachurage oblique";
+                    patternName = "Hachurage oblique";
                     break;
             }
 
             // A drafting fill pattern with exactly this name must exist in the element's document,
             // because its Id is used below without a check.
-            var fillPattern = FillPatternElement.GetFillPatternElementByName(Element.Document, FillPatternTarget.Drafting, patternType);
+            var fillPattern = FillPatternElement.GetFillPatternElementByName(Element.Document, FillPatternTarget.Drafting, patternName);
 
             // Each call creates new settings, replacing earlier ones; the same color and pattern
             // go on both foreground and background surfaces.

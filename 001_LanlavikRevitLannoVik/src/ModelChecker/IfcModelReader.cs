@@ -245,8 +245,8 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
 						IfcClassification source = classRef.ReferencedSource;
 						baseAttr.SetAttribute("EBKPRef-Location", classRef.Location.ConvertToString(true));
 						baseAttr.SetAttribute("EBKPRef-RefName", classRef.Name.ConvertToString(true));
-						string ebkp_code = source.Name.ConvertToString(true).Replace("EBKP", "UTILITY").Trim();
-						baseAttr.SetAttribute("EBKP-Name", ebkp_code);
+						string ebkpName = source.Name.ConvertToString(true).Replace("EBKP", "UTILITY").Trim();
+						baseAttr.SetAttribute("EBKP-Name", ebkpName);
 						baseAttr.SetAttribute("EBKP-Source", source.Source.ConvertToString(true));
 						baseAttr.SetAttribute("EBKP-Edition", source.Edition.ConvertToString(true));
 						baseAttr.SetAttribute("EBKP-EditionDate", source.EditionDate.ConvertToString(true));

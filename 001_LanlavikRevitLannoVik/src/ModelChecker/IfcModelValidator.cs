@@ -117,7 +117,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
                 IEnumerable<IIfcRelDefinesByProperties> relPropsDirect = model.Instances.OfType<IIfcRelDefinesByProperties>();
                 IEnumerable<IIfcRelDefinesByType> relPropsIndirect = model.Instances.OfType<IIfcRelDefinesByType>();
 
-                Dictionary<int, List<IIfcPropertySetDefinition>> sets1 = new Dictionary<int, List<IIfcPropertySetDefinition>>();
+                Dictionary<int, List<IIfcPropertySetDefinition>> psetDefinitionsFromTypes = new Dictionary<int, List<IIfcPropertySetDefinition>>();
                 Dictionary<int, List<IIfcPropertySetDefinition>> objPsets = new Dictionary<int, List<IIfcPropertySetDefinition>>();
 
                 foreach (IIfcRelDefinesByProperties? relProp in relPropsDirect)
@@ -143,13 +143,13 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
                         IItemSet<IIfcPropertySetDefinition> typePsets = relPropsInd.RelatingType.HasPropertySets;
                         foreach (IIfcObject ifcObject in relPropsInd.RelatedObjects)
                         {
-                            if (sets1.TryGetValue(ifcObject.EntityLabel, out var value))
+                            if (psetDefinitionsFromTypes.TryGetValue(ifcObject.EntityLabel, out var value))
                             {
                                 value.AddRange(typePsets);
                             }
                             else
                             {
-                                sets1.Add(ifcObject.EntityLabel, typePsets.ToList());
+                                psetDefinitionsFromTypes.Add(ifcObject.EntityLabel, typePsets.ToList());
                             }
                         }
                     }
@@ -170,7 +170,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
                     GenericPropertySet baseAtts = ProcessBaseAttributes(ifcObject, out string guid);
                     if (string.IsNullOrWhiteSpace(guid)) { continue; }
                     List<GenericPropertySet> psets;
-                    if (sets1.TryGetValue(entityLabel, out var value))
+                    if (psetDefinitionsFromTypes.TryGetValue(entityLabel, out var value))
                     {
                         psets = ProcessPropertySets(sets, value);
                     }
@@ -192,7 +192,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
                 }
 
                 /* do the same for elements with property sets coming only from type*/
-                foreach (KeyValuePair<int, List<IIfcPropertySetDefinition>> prop in sets1)
+                foreach (KeyValuePair<int, List<IIfcPropertySetDefinition>> prop in psetDefinitionsFromTypes)
                 {
                     if (added.Contains(prop.Key)) { continue; }
 
@@ -233,12 +233,12 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
             {
                 //get ifc code
                 var code = "";
-                if (ifcObject is IfcElement productType)
+                if (ifcObject is IfcElement ifcElement)
                 {
-                    if (productType.Tag != null)
+                    if (ifcElement.Tag != null)
                     {
-                        Xbim.Ifc2x3.MeasureResource.IfcIdentifier item = (Xbim.Ifc2x3.MeasureResource.IfcIdentifier)productType.Tag;
-                        code = item.Value.ToString();
+                        Xbim.Ifc2x3.MeasureResource.IfcIdentifier tag = (Xbim.Ifc2x3.MeasureResource.IfcIdentifier)ifcElement.Tag;
+                        code = tag.Value.ToString();
                     }
                 }
 
@@ -259,7 +259,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
                     if (ifcObject.Material.GetType().ToString() == "Xbim.Ifc2x3.MaterialResource.IfcMaterialLayerSetUsage")
                     {
                         string? matString = "";
-                        String matdelimiter = (String)" ";
+                        String matdelimiter = " ";
                         foreach (IfcMaterialLayer layer in ((IfcMaterialLayerSetUsage)ifcObject.Material).ForLayerSet.MaterialLayers)
                         {
                             matString += layer.Material?.Name.Value.ToString() + matdelimiter;
@@ -331,7 +331,7 @@ namespace Lanlavik.Revit.LannoVik.ModelChecker
             if (ifcPset is IIfcPropertySet pSet)
             {
                 foreach (var specificSingleValue in pSet.HasProperties.OfType<IIfcPropertySingleValue>())
-                    outPSet.SetAttribute(specificSingleValue.Name, specificSingleValue.NominalValue?.ToString()); ;
+                    outPSet.SetAttribute(specificSingleValue.Name, specificSingleValue.NominalValue?.ToString());
             }
             else if (ifcPset is IIfcElementQuantity element)
             {

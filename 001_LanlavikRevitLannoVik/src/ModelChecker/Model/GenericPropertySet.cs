@@ -19,7 +19,7 @@ public class GenericPropertySet
             Attributes.Add(attribute, value);
     }
 
-    public string GetAtrribute(string attribute)
+    public string GetAttribute(string attribute)
     {
         if (Attributes.ContainsKey(attribute))
             return Attributes[attribute];
